@@ -1,0 +1,237 @@
+using System.Data;
+using System.Web;
+using System.Web.Services;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using LogicaDatos;
+using ws_comercial.ServicioConectadoSAP;
+
+
+namespace ws_comercial
+{
+    /// <summary>
+    /// Descripción breve de Service1
+    /// </summary>
+    [WebService(Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+    [System.ComponentModel.ToolboxItem(false)]
+    public class Service1 : System.Web.Services.WebService
+    {
+        [WebMethod]
+        public byte[] imagenbajar(string idfoto)
+        {
+            string var_ruta_str = Server.MapPath(".");
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            byte[] var_archivo = con.foto(idfoto);
+            return var_archivo;
+        }
+
+        [WebMethod]
+        public byte[] archivo(string sql, string tabla, string maquina)
+        {
+            string var_ruta_str = Server.MapPath(".");
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            byte[] archivo = con.archivo(var_ruta_str, sql, tabla, maquina);
+            return archivo;
+        }
+
+        [WebMethod]
+        public string grabarpedido(DataSet ds, string direccion, string codvendedor, string observacionaut, string obsevacionfact, decimal IVA)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string var_msg_str = con.grabarpedido(ds, direccion, codvendedor, observacionaut, obsevacionfact, IVA);
+
+            return var_msg_str;
+        }
+
+        [WebMethod]
+        public string enviaremail(string dir1, string dir2, string cabecera, string detalle)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string var_msg_str = con.enviaremail(dir1, dir2, cabecera, detalle);
+
+            return var_msg_str;
+        }
+
+        [WebMethod]
+        public byte[] sistema(string nombrearchivo, string extencion)
+        {
+            string var_ruta_str = Server.MapPath(".");
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            byte[] python = con.sistema(var_ruta_str, nombrearchivo, extencion);
+            return python;
+        }
+
+        [WebMethod]
+        public string[] archivossistemas()
+        {
+            string var_ruta_str = Server.MapPath(".");
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string[] archivo = con.archivossistemas(var_ruta_str);
+            return archivo;
+        }
+
+        [WebMethod]
+        public string conectar()
+        {
+            return "Conectado a Android...";
+        }
+
+        [WebMethod]
+        public DataTable CargarFacturasClientes(string id_cliente)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.CargarFacturasClientes(id_cliente);
+            return dt_registro;
+        }
+
+        [WebMethod]
+        public DataTable CargarFacturasClientesSAP(string id_cliente)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.CargarFacturasClientesSAP(id_cliente);
+            return dt_registro;
+        }
+
+        [WebMethod]
+        public LogicaDatos.ServicioConectadoSAP.I110Respuesta CargarFacturasClientesSAP2(string idCliente)
+        {
+            cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            return con.CargarFacturasClientesSAP2(idCliente);
+        }
+
+        [WebMethod]
+        public bool EsSAP(string sistema)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            return con.TipoEjecucionFlag(sistema);
+        }
+
+        [WebMethod]
+        public DataTable BuscarNotaCredito(string id_cliente, string numero_factura)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.BuscarNotaCredito(id_cliente, numero_factura);
+            return dt_registro;
+        }
+
+        [WebMethod]
+        public string enviaremail_cobros(string dir1, string dir2, string cabecera, string detalle, DataTable datos)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string var_msg_str = con.enviaremail_cobros(dir1, dir2, cabecera, detalle, datos);
+
+            return var_msg_str;
+        }
+
+        [WebMethod]
+        public string enviaremail_cobros_singuardar(string dir1, string dir2, string cabecera, string detalle, DataTable datos)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string var_msg_str = con.enviaremail_cobros_singuardar(dir1, dir2, cabecera, detalle, datos);
+
+            return var_msg_str;
+        }
+
+        [WebMethod]
+        public DataTable DatosVendedor(string codigovendedor)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.DatosVendedor(codigovendedor);
+            return dt_registro;
+        }
+
+
+        [WebMethod]
+        public string MailCliente(string numero_idcliente)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string var_mailcliente = con.MailCliente(numero_idcliente);
+            return var_mailcliente;
+        }
+
+        [WebMethod]
+        public DataTable SecuencialesVendedor(string codigovendedor, string usuario_vendedor)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.SecuencialesVendedor(codigovendedor, usuario_vendedor);
+            return dt_registro;
+        }
+
+        [WebMethod]
+        public DataTable RecuperarCorreo(string secuencial, string usuario)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.RecuperarCorreo(secuencial, usuario);
+            return dt_registro;
+        } 
+
+        [WebMethod]
+        public DataTable TipoEjecucion(string sistema)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.TipoEjecucion(sistema);
+            return dt_registro;
+        }      
+        
+        [WebMethod]
+        public DataTable ObtenerTotal(string secuencial, string usuario)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.ObtenerTotal(secuencial, usuario);
+            return dt_registro;
+        } 
+        
+        [WebMethod]
+        public DataTable ObtenerUsuarios()
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.ObtenerUsuarios();
+            return dt_registro;
+        } 
+        
+        
+        [WebMethod]
+        public DataTable ObtenerSecuenciales(string usuario)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.ObtenerSecuenciales(usuario);
+            return dt_registro;
+        }
+
+        [WebMethod]
+        public DataTable CodigoVendedor(string nombre_vendedor)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            DataTable dt_registro = con.CodigoVendedor(nombre_vendedor);
+            return dt_registro;
+        }
+
+        [WebMethod]
+        public string SecuencialAsignado(string usuario_vendedor)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string var_msg_str = con.SecuencialAsignado(usuario_vendedor);
+
+            return var_msg_str;
+        }   
+        
+        [WebMethod]
+        public string AnularSecuencial(DataTable datos)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string var_msg_str = con.AnularSecuencial(datos);
+
+            return var_msg_str;
+        }
+
+        [WebMethod]
+        public string ProductosEstadoR(string restringidos)
+        {
+            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            string var_msg_str = con.ProductosEstadoR(restringidos);
+
+            return var_msg_str;
+        }
+    }
+}
