@@ -1,4 +1,4 @@
-namespace LogicaDatos.ServicioConectadoSAP {
+namespace LogicaDatos2.ServicioConectadoSAP {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]

@@ -105,102 +105,12 @@ namespace LogicaDatos2
                 DataTable dtstock = null;
                 I42Respuesta StockConectadoR = null;
                 if (sap)
-                {
-                    List<string> pedido_detalle_temp2 = new List<string>();
-                    foreach (System.Data.DataRow row in ds.Tables["pedido_detalle"].Rows)
-                    {
-                        pedido_detalle_temp2.Add(row["codigo"].ToString());
-                    }
-                    // Stock is requested for store "7000" only. The results are filtered to
-                    // warehouse "0001" below.
-                    ArrayOfString TiendasSAP = new ArrayOfString
-                    {
-                        "7000"
-                    };
-                    ArrayOfString articulos = new ArrayOfString();
-                    articulos.AddRange(pedido_detalle_temp2);
-
-                    I42Datos DataStock = new I42Datos
-                    {
-                        Tiendas = TiendasSAP,
-                        Articulos = articulos,
-                        Almacen = "X"
-                    };
-
-                    try
-                    {
-                        using (ServicioConectadoSAP.ServicioConsumoSoapClient ws = new ServicioConectadoSAP.ServicioConsumoSoapClient())
-                        {
-
-                            StockConectadoR = ws.StockInventarioOnLine(DataStock);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        // The flag makes every line use the local SAP stock snapshot instead of
-                        // the service response.
-                        errorconsultacupo = true;
-                    }
-                    string sql = @"select bp.min_existencias, bp.reservados, valor_pos , a.compania as COMPANIA,a.codigo as ARTICULO, a.descripcion as DESCRIPCION_ARTICULO,  
-                    abreviatura as UME, linea, a.clase, (CONVERT(int, (bp.existencias - isnull(bp.reservados, 0)) / valor_pos)) as Stock, pvp,pvf, cb.codigo_barra,  
-                    CASE WHEN iva = 1 THEN 'S' ELSE 'N' END AS 'iva_letras', bp.ubicacion_despacho as ubicacion,  a.com_convertibilidad, a.tiene_bonificacion, es_psicotropico, a.unidad_distribucion
-                    ,sp.bp_stock_actual as stock_actual_sap
-                    from tbl_articulos a  with(nolock)INNER JOIN dbo.tbl_unidadmedida u with(nolock)ON a.unidad_distribucion = u.idunidadmedida
-                    LEFT JOIN tbl_articulos_codigosbarra cb with(nolock) ON a.Compania = cb.Compania AND a.codigo = cb.codigo AND cb.es_principal = 'S' AND cb.es_caja = 'S'
-                    INNER JOIN tbl_bodegaproducto bp with(nolock) ON a.Compania = bp.Compania AND a.codigo = bp.codigo AND bp.idbodega = '001'
-                    left JOIN sap.tbl_StockSap sp with(nolock) ON sp.ss_item_id = a.codigo
-                    where status in('A', 'V', 'G') and a.compania = '002'
-                    AND sp.ss_almacen = '0001' AND sp.ss_tienda = '7000'                 
-                    and a.codigo in (";
-                    // Quotes in the article codes are doubled so they stay inside the SQL string
-                    // literal.
-                    sql += "'" + string.Join("','", pedido_detalle_temp2.Select(x => x.Replace("'", "''")).ToArray()) + "'";
-                    sql += ")";
-                    dtstock = EjecturaSQL(sql, "tbl_stockEasy");
-                    // The primary key on ARTICULO lets each detail row find its stock row by code.
-                    dtstock.PrimaryKey = new DataColumn[] { dtstock.Columns["ARTICULO"] };
-                }
+                    dtstock = StockSAP(ds.Tables["pedido_detalle"], ref StockConectadoR, ref errorconsultacupo);
 
                 group_products = "";
                 foreach (System.Data.DataRow row in Temp_detalle_pedido.Rows)
                 {
-                    string validacionSAP = "";
-                    if (sap)
-                    {
-                        DataRow[] foundRows = dtstock.Select("ARTICULO = '" + row["codigo"].ToString() + "'");
-                        if (errorconsultacupo){
-                                // When the stock web service call failed, stock comes from the
-                                // local SAP snapshot instead. The sellable quantity is (stock -
-                                // reserved) / valor_pos - min_existencias, using integer division.
-                                // For example, (120 - 20) / 10 - 3 = 7 units.
-                                int cant_validacion = (Convert.ToInt32(foundRows[0]["stock_actual_sap"]) - Convert.ToInt32(foundRows[0]["reservados"])) / Convert.ToInt32(foundRows[0]["valor_pos"]) - Convert.ToInt32(foundRows[0]["min_existencias"]);
-                                // Convert.ToInt16 throws above 32767. The outer catch then returns
-                                // an "Error|" reply for the whole order.
-                                int cantidad_pedida = Convert.ToInt16(row["cantidad"]);
-                                int bonificacion_pedida = Convert.ToInt16(row["bonificacion"]);
-                                validacionSAP = verificarstockSAP(foundRows[0]["ARTICULO"].ToString(), cantidad_pedida, bonificacion_pedida, ref detalle_backorder, codvendedor, cant_validacion, Convert.ToInt32(foundRows[0]["min_existencias"]), Convert.ToInt32(foundRows[0]["stock_actual_sap"]), Convert.ToInt32(foundRows[0]["reservados"]));
-                        }
-                        else{
-                            InventarioAlmacen invSAP = StockConectadoR.InventarioAlmacenResultado.FirstOrDefault(x => x.ItemId.Equals(row["codigo"].ToString()) && x.Almacen.Equals("0001"));
-                            // An article missing from the local warehouse table is reported and
-                            // excluded from the order.
-                            if (foundRows.Count() == 0) validacionSAP = "	 no esta registrado en la bodega producto \n";
-                            else if (invSAP != null){
-                                // Same formula as the fallback, but using the live StockActual
-                                // from the service for warehouse "0001". For example, (55 - 5) /
-                                // 10 - 2 = 3, because 50 / 10 truncates to 5.
-                                int cant_validacion = (Convert.ToInt32(invSAP.StockActual) - Convert.ToInt32(foundRows[0]["reservados"])) / Convert.ToInt32(foundRows[0]["valor_pos"]) - Convert.ToInt32(foundRows[0]["min_existencias"]);
-                                int cantidad_pedida = Convert.ToInt16(row["cantidad"]);
-                                int bonificacion_pedida = Convert.ToInt16(row["bonificacion"]);
-                                validacionSAP = verificarstockSAP(invSAP.ItemId, cantidad_pedida, bonificacion_pedida, ref detalle_backorder, codvendedor, cant_validacion, Convert.ToInt32(foundRows[0]["min_existencias"]), Convert.ToInt32(invSAP.StockActual), Convert.ToInt32(foundRows[0]["reservados"]));
-                            }
-                            else validacionSAP += "	No se puede recuperar del servicio SAP \n";
-                        }
-
-                    }
-                    else{
-                        verificarstock(row["codigo"].ToString(), Convert.ToInt16(row["cantidad"]), Convert.ToInt16(row["bonificacion"]), ref detalle_backorder, codvendedor);
-                    }
+                    string validacionSAP = ValidarStock(row, sap, errorconsultacupo, dtstock, StockConectadoR, ref detalle_backorder, codvendedor);
                     if (validacionSAP.Equals("OK"))
                     {
                         
@@ -550,6 +460,107 @@ namespace LogicaDatos2
                 retornar = "Error|No grabo porque\nErrores:\n" + ex.Message;
             }
             return retornar;
+        }
+
+        private DataTable StockSAP(DataTable pedido_detalle, ref I42Respuesta StockConectadoR, ref bool errorconsultacupo)
+        {
+            DataTable dtstock = null;
+            List<string> pedido_detalle_temp2 = new List<string>();
+            foreach (System.Data.DataRow row in pedido_detalle.Rows)
+            {
+                pedido_detalle_temp2.Add(row["codigo"].ToString());
+            }
+            // Stock is requested for store "7000" only. The results are filtered to
+            // warehouse "0001" below.
+            ArrayOfString TiendasSAP = new ArrayOfString
+            {
+                "7000"
+            };
+            ArrayOfString articulos = new ArrayOfString();
+            articulos.AddRange(pedido_detalle_temp2);
+
+            I42Datos DataStock = new I42Datos
+            {
+                Tiendas = TiendasSAP,
+                Articulos = articulos,
+                Almacen = "X"
+            };
+
+            try
+            {
+                using (ServicioConectadoSAP.ServicioConsumoSoapClient ws = new ServicioConectadoSAP.ServicioConsumoSoapClient())
+                {
+
+                    StockConectadoR = ws.StockInventarioOnLine(DataStock);
+                }
+            }
+            catch (Exception ex)
+            {
+                // The flag makes every line use the local SAP stock snapshot instead of
+                // the service response.
+                errorconsultacupo = true;
+            }
+            string sql = @"select bp.min_existencias, bp.reservados, valor_pos , a.compania as COMPANIA,a.codigo as ARTICULO, a.descripcion as DESCRIPCION_ARTICULO,  
+            abreviatura as UME, linea, a.clase, (CONVERT(int, (bp.existencias - isnull(bp.reservados, 0)) / valor_pos)) as Stock, pvp,pvf, cb.codigo_barra,  
+            CASE WHEN iva = 1 THEN 'S' ELSE 'N' END AS 'iva_letras', bp.ubicacion_despacho as ubicacion,  a.com_convertibilidad, a.tiene_bonificacion, es_psicotropico, a.unidad_distribucion
+            ,sp.bp_stock_actual as stock_actual_sap
+            from tbl_articulos a  with(nolock)INNER JOIN dbo.tbl_unidadmedida u with(nolock)ON a.unidad_distribucion = u.idunidadmedida
+            LEFT JOIN tbl_articulos_codigosbarra cb with(nolock) ON a.Compania = cb.Compania AND a.codigo = cb.codigo AND cb.es_principal = 'S' AND cb.es_caja = 'S'
+            INNER JOIN tbl_bodegaproducto bp with(nolock) ON a.Compania = bp.Compania AND a.codigo = bp.codigo AND bp.idbodega = '001'
+            left JOIN sap.tbl_StockSap sp with(nolock) ON sp.ss_item_id = a.codigo
+            where status in('A', 'V', 'G') and a.compania = '002'
+            AND sp.ss_almacen = '0001' AND sp.ss_tienda = '7000'                 
+            and a.codigo in (";
+            // Quotes in the article codes are doubled so they stay inside the SQL string
+            // literal.
+            sql += "'" + string.Join("','", pedido_detalle_temp2.Select(x => x.Replace("'", "''")).ToArray()) + "'";
+            sql += ")";
+            dtstock = EjecturaSQL(sql, "tbl_stockEasy");
+            // The primary key on ARTICULO lets each detail row find its stock row by code.
+            dtstock.PrimaryKey = new DataColumn[] { dtstock.Columns["ARTICULO"] };
+            return dtstock;
+        }
+
+        private string ValidarStock(DataRow row, bool sap, bool errorconsultacupo, DataTable dtstock, I42Respuesta StockConectadoR, ref DataTable detalle_backorder, string codvendedor)
+        {
+            string validacionSAP = "";
+            if (sap)
+            {
+                DataRow[] foundRows = dtstock.Select("ARTICULO = '" + row["codigo"].ToString() + "'");
+                if (errorconsultacupo){
+                        // When the stock web service call failed, stock comes from the
+                        // local SAP snapshot instead. The sellable quantity is (stock -
+                        // reserved) / valor_pos - min_existencias, using integer division.
+                        // For example, (120 - 20) / 10 - 3 = 7 units.
+                        int cant_validacion = (Convert.ToInt32(foundRows[0]["stock_actual_sap"]) - Convert.ToInt32(foundRows[0]["reservados"])) / Convert.ToInt32(foundRows[0]["valor_pos"]) - Convert.ToInt32(foundRows[0]["min_existencias"]);
+                        // Convert.ToInt16 throws above 32767. The outer catch then returns
+                        // an "Error|" reply for the whole order.
+                        int cantidad_pedida = Convert.ToInt16(row["cantidad"]);
+                        int bonificacion_pedida = Convert.ToInt16(row["bonificacion"]);
+                        validacionSAP = verificarstockSAP(foundRows[0]["ARTICULO"].ToString(), cantidad_pedida, bonificacion_pedida, ref detalle_backorder, codvendedor, cant_validacion, Convert.ToInt32(foundRows[0]["min_existencias"]), Convert.ToInt32(foundRows[0]["stock_actual_sap"]), Convert.ToInt32(foundRows[0]["reservados"]));
+                }
+                else{
+                    InventarioAlmacen invSAP = StockConectadoR.InventarioAlmacenResultado.FirstOrDefault(x => x.ItemId.Equals(row["codigo"].ToString()) && x.Almacen.Equals("0001"));
+                    // An article missing from the local warehouse table is reported and
+                    // excluded from the order.
+                    if (foundRows.Count() == 0) validacionSAP = "	 no esta registrado en la bodega producto \n";
+                    else if (invSAP != null){
+                        // Same formula as the fallback, but using the live StockActual
+                        // from the service for warehouse "0001". For example, (55 - 5) /
+                        // 10 - 2 = 3, because 50 / 10 truncates to 5.
+                        int cant_validacion = (Convert.ToInt32(invSAP.StockActual) - Convert.ToInt32(foundRows[0]["reservados"])) / Convert.ToInt32(foundRows[0]["valor_pos"]) - Convert.ToInt32(foundRows[0]["min_existencias"]);
+                        int cantidad_pedida = Convert.ToInt16(row["cantidad"]);
+                        int bonificacion_pedida = Convert.ToInt16(row["bonificacion"]);
+                        validacionSAP = verificarstockSAP(invSAP.ItemId, cantidad_pedida, bonificacion_pedida, ref detalle_backorder, codvendedor, cant_validacion, Convert.ToInt32(foundRows[0]["min_existencias"]), Convert.ToInt32(invSAP.StockActual), Convert.ToInt32(foundRows[0]["reservados"]));
+                    }
+                    else validacionSAP += "	No se puede recuperar del servicio SAP \n";
+                }
+
+            }
+            else{
+                validacionSAP = verificarstock(row["codigo"].ToString(), Convert.ToInt16(row["cantidad"]), Convert.ToInt16(row["bonificacion"]), ref detalle_backorder, codvendedor);
+            }
+            return validacionSAP;
         }
     }
 

@@ -499,7 +499,7 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
                 string result = Insertar_RegistrosPagos(datos);
                 if (result == "OK")
                     return result;
-                else if (result == "Secuencial duplicado.")
+                else if (result == "Error: secuencial duplicado.")
                     return result;
                 else
                     return "Error al insertar en la BDD, Intente nuevamente...";

@@ -419,7 +419,7 @@ namespace LogicaDatos2
         {
             try
             {
-                var dtEjecucion = TipoEjecucion("COMERCIALDESCONECTADO");               
+                var dtEjecucion = TipoEjecucion(sistema);
                 if (dtEjecucion.Rows.Count > 0)
                 {
                     string tipoe = dtEjecucion.Rows[0]["eje_ejecucion"].ToString();

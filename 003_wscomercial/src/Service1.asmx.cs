@@ -1,9 +1,10 @@
+using System.Configuration;
 using System.Data;
 using System.Web;
 using System.Web.Services;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using LogicaDatos;
+using LogicaDatos2;
 using ws_comercial.ServicioConectadoSAP;
 
 
@@ -21,7 +22,7 @@ namespace ws_comercial
         public byte[] imagenbajar(string idfoto)
         {
             string var_ruta_str = Server.MapPath(".");
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             byte[] var_archivo = con.foto(idfoto);
             return var_archivo;
         }
@@ -30,7 +31,7 @@ namespace ws_comercial
         public byte[] archivo(string sql, string tabla, string maquina)
         {
             string var_ruta_str = Server.MapPath(".");
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             byte[] archivo = con.archivo(var_ruta_str, sql, tabla, maquina);
             return archivo;
         }
@@ -38,7 +39,7 @@ namespace ws_comercial
         [WebMethod]
         public string grabarpedido(DataSet ds, string direccion, string codvendedor, string observacionaut, string obsevacionfact, decimal IVA)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string var_msg_str = con.grabarpedido(ds, direccion, codvendedor, observacionaut, obsevacionfact, IVA);
 
             return var_msg_str;
@@ -47,7 +48,7 @@ namespace ws_comercial
         [WebMethod]
         public string enviaremail(string dir1, string dir2, string cabecera, string detalle)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string var_msg_str = con.enviaremail(dir1, dir2, cabecera, detalle);
 
             return var_msg_str;
@@ -57,7 +58,7 @@ namespace ws_comercial
         public byte[] sistema(string nombrearchivo, string extencion)
         {
             string var_ruta_str = Server.MapPath(".");
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             byte[] python = con.sistema(var_ruta_str, nombrearchivo, extencion);
             return python;
         }
@@ -66,7 +67,7 @@ namespace ws_comercial
         public string[] archivossistemas()
         {
             string var_ruta_str = Server.MapPath(".");
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string[] archivo = con.archivossistemas(var_ruta_str);
             return archivo;
         }
@@ -80,7 +81,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable CargarFacturasClientes(string id_cliente)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.CargarFacturasClientes(id_cliente);
             return dt_registro;
         }
@@ -88,29 +89,29 @@ namespace ws_comercial
         [WebMethod]
         public DataTable CargarFacturasClientesSAP(string id_cliente)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.CargarFacturasClientesSAP(id_cliente);
             return dt_registro;
         }
 
         [WebMethod]
-        public LogicaDatos.ServicioConectadoSAP.I110Respuesta CargarFacturasClientesSAP2(string idCliente)
+        public LogicaDatos2.ServicioConectadoSAP.I110Respuesta CargarFacturasClientesSAP2(string idCliente)
         {
-            cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             return con.CargarFacturasClientesSAP2(idCliente);
         }
 
         [WebMethod]
         public bool EsSAP(string sistema)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             return con.TipoEjecucionFlag(sistema);
         }
 
         [WebMethod]
         public DataTable BuscarNotaCredito(string id_cliente, string numero_factura)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.BuscarNotaCredito(id_cliente, numero_factura);
             return dt_registro;
         }
@@ -118,7 +119,7 @@ namespace ws_comercial
         [WebMethod]
         public string enviaremail_cobros(string dir1, string dir2, string cabecera, string detalle, DataTable datos)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string var_msg_str = con.enviaremail_cobros(dir1, dir2, cabecera, detalle, datos);
 
             return var_msg_str;
@@ -127,7 +128,7 @@ namespace ws_comercial
         [WebMethod]
         public string enviaremail_cobros_singuardar(string dir1, string dir2, string cabecera, string detalle, DataTable datos)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string var_msg_str = con.enviaremail_cobros_singuardar(dir1, dir2, cabecera, detalle, datos);
 
             return var_msg_str;
@@ -136,7 +137,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable DatosVendedor(string codigovendedor)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.DatosVendedor(codigovendedor);
             return dt_registro;
         }
@@ -145,7 +146,7 @@ namespace ws_comercial
         [WebMethod]
         public string MailCliente(string numero_idcliente)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string var_mailcliente = con.MailCliente(numero_idcliente);
             return var_mailcliente;
         }
@@ -153,7 +154,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable SecuencialesVendedor(string codigovendedor, string usuario_vendedor)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.SecuencialesVendedor(codigovendedor, usuario_vendedor);
             return dt_registro;
         }
@@ -161,7 +162,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable RecuperarCorreo(string secuencial, string usuario)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.RecuperarCorreo(secuencial, usuario);
             return dt_registro;
         } 
@@ -169,7 +170,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable TipoEjecucion(string sistema)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.TipoEjecucion(sistema);
             return dt_registro;
         }      
@@ -177,7 +178,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable ObtenerTotal(string secuencial, string usuario)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.ObtenerTotal(secuencial, usuario);
             return dt_registro;
         } 
@@ -185,7 +186,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable ObtenerUsuarios()
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.ObtenerUsuarios();
             return dt_registro;
         } 
@@ -194,7 +195,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable ObtenerSecuenciales(string usuario)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.ObtenerSecuenciales(usuario);
             return dt_registro;
         }
@@ -202,7 +203,7 @@ namespace ws_comercial
         [WebMethod]
         public DataTable CodigoVendedor(string nombre_vendedor)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             DataTable dt_registro = con.CodigoVendedor(nombre_vendedor);
             return dt_registro;
         }
@@ -210,7 +211,7 @@ namespace ws_comercial
         [WebMethod]
         public string SecuencialAsignado(string usuario_vendedor)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string var_msg_str = con.SecuencialAsignado(usuario_vendedor);
 
             return var_msg_str;
@@ -219,7 +220,7 @@ namespace ws_comercial
         [WebMethod]
         public string AnularSecuencial(DataTable datos)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string var_msg_str = con.AnularSecuencial(datos);
 
             return var_msg_str;
@@ -228,7 +229,7 @@ namespace ws_comercial
         [WebMethod]
         public string ProductosEstadoR(string restringidos)
         {
-            LogicaDatos.cls_conexion con = new cls_conexion("192.168.238.159", "EasyGestionEmpresarial", "sa", "<password>");
+            LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             string var_msg_str = con.ProductosEstadoR(restringidos);
 
             return var_msg_str;

@@ -1,20 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Web; // HttpContext name space reference
 using System.Data;
 using LogicaDatos2;
-using static LogicaDatos2.ServicioConectadoSAP;
+using LogicaDatos2.ServicioConectadoSAP;
 
 namespace ws_comercial2
 {
     public class Service1 : IService1
     {
-        private const string Servidor = "192.168.147.32";
+        private static readonly string Servidor = ConfigurationManager.AppSettings["Servidor"];
         private const string BaseDatos = "EasyGestionEmpresarial";
         private const string Usuario = "sa";
         private const string Clave = "<database-password>";
 
-        private const string ServidorComercial = "db-comercial.example";
+        private static readonly string ServidorComercial = ConfigurationManager.AppSettings["ServidorComercial"];
         private const string UsuarioComercial = "app_ComDesc";
         private const string ClaveComercial = "<database-password-comercial>";
 
@@ -25,14 +26,14 @@ namespace ws_comercial2
 
         public byte[] imagenbajar(string  idfoto)
         {
-            string basePath = HttpContext.Current.Server.MapPath(".");
+            string basePath = System.Web.HttpRuntime.AppDomainAppPath;
             cls_conexion csql = new cls_conexion(Servidor, BaseDatos, Usuario, Clave);
             return csql.foto(idfoto);
         }
 
         public byte[] archivo(string sql, string tabla, string maquina)
         {
-            string basePath = HttpContext.Current.Server.MapPath(".");
+            string basePath = System.Web.HttpRuntime.AppDomainAppPath;
             cls_conexion csql = new cls_conexion(Servidor, BaseDatos, Usuario, Clave);
             return csql.archivo(basePath, sql, tabla, maquina);
             
@@ -60,14 +61,14 @@ namespace ws_comercial2
         public byte[] sistema(string nombrearchivo, string extencion)
 
         {
-            string basePath = HttpContext.Current.Server.MapPath(".");
+            string basePath = System.Web.HttpRuntime.AppDomainAppPath;
             cls_conexion csql = new cls_conexion(Servidor, BaseDatos, Usuario, Clave);
             return csql.sistema(basePath, nombrearchivo, extencion);
 
         }
         public string[] archivossistemas()
         {
-            string basePath = HttpContext.Current.Server.MapPath(".");
+            string basePath = System.Web.HttpRuntime.AppDomainAppPath;
             cls_conexion csql = new cls_conexion(Servidor, BaseDatos, Usuario, Clave);
             
             return csql.archivossistemas(basePath);

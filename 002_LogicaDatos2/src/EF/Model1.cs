@@ -1,0 +1,20 @@
+using System.Data.Entity;
+
+namespace LogicaDatos2.EF
+{
+    public partial class Model1 : DbContext
+    {
+        static Model1()
+        {
+            Database.SetInitializer<Model1>(null);
+        }
+
+        public Model1()
+            : base("name=Model1")
+        {
+        }
+
+        public virtual DbSet<tbl_DevolucionesComercial_cab> tbl_DevolucionesComercial_cab { get; set; }
+        public virtual DbSet<tbl_DevolucionesComercial_det> tbl_DevolucionesComercial_det { get; set; }
+    }
+}
