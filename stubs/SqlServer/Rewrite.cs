@@ -157,8 +157,6 @@ class Rewrite
         m = Regex.Replace(m, @"\bas\s+§(\d+)§", "AS ¤$1¤", I);
         m = Regex.Replace(m, @"\blike\b", "ILIKE", I);
         m = Concat(m);
-        // SQL Server reads '' as 1900-01-01 for a datetime and as 0 for an int
-        string E(string col, string lit) => !IsLit(lit) || Lit(lit).Trim() != "" ? lit : Cat(col) == 'd' ? "'1900-01-01'" : Cat(col) == 'i' ? "0" : lit;
         m = Regex.Replace(m, @"((?:\w+\.)*\w+)(\s*(?:=|<>|!=|<=|>=|<|>)\s*)(§\d+§)", x => x.Groups[1].Value + x.Groups[2].Value + E(x.Groups[1].Value, x.Groups[3].Value));
         var ins = Regex.Match(m, @"^(\s*INSERT INTO\s+[\w.]+\s*\(([^()]*)\)\s*VALUES\s*\()(.*)\)\s*$", I);
         if (ins.Success)
@@ -226,9 +224,8 @@ class Rewrite
             case "scope_identity": return "lastval()";
             case "isnull":
                 {
-                    char ca = Cat(a[0]), cb = Cat(a[1]); string b = a[1];
-                    if (Num(ca) && IsLit(b)) b = Lit(b).Trim() == "" ? "0" : b;
-                    else if (ca == 't' && Num(cb)) b = $"CAST({b} AS varchar)";
+                    string b = Num(Cat(a[0])) && IsLit(a[1]) && Lit(a[1]).Trim() == "" ? "0" : E(a[0], a[1]);
+                    if (Cat(a[0]) == 't' && Num(Cat(b))) b = $"CAST({b} AS varchar)";
                     return $"coalesce({a[0]}, {b})";
                 }
             case "convert":
@@ -304,6 +301,8 @@ class Rewrite
         };
     }
 
+    // SQL Server reads '' as 1900-01-01 for a datetime and as 0 for an int
+    string E(string col, string lit) => !IsLit(lit) || Lit(lit).Trim() != "" ? lit : Cat(col) == 'd' ? "'1900-01-01'" : Cat(col) == 'i' ? "0" : lit;
     static bool Num(char c) => c == 'n' || c == 'i';
     bool IsLit(string x) => Regex.IsMatch(x, @"^§\d+§$");
     string Lit(string x) => lits[int.Parse(x.Trim('§'))];

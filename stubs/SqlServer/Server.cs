@@ -112,7 +112,7 @@ class Session
             }
         }
         catch (Exception e) { if (!(e is IOException)) Console.Error.WriteLine("session: " + e); }
-        finally { try { pg?.Dispose(); } catch { } tcp.Close(); }
+        finally { try { if (inTx) Sql("ROLLBACK"); pg?.Dispose(); } catch { } tcp.Close(); }
     }
 
     (int, int, byte[]) Read()
@@ -394,7 +394,7 @@ class Session
                 if (t == 0x29) { r.Text = ts.ToString(@"hh\:mm\:ss\.fffffff"); break; }
                 var dt = Date(tl) + ts;
                 r.Text = dt.ToString("yyyy-MM-dd HH:mm:ss.fffffff", inv);
-                if (t == 0x2B) { dt = dt.AddMinutes((short)(v[tl + 3] | v[tl + 4] << 8)); r.Text = dt.ToString("yyyy-MM-dd HH:mm:ss.fffffff", inv) + ((short)(v[tl + 3] | v[tl + 4] << 8) < 0 ? "-" : "+") + TimeSpan.FromMinutes(Math.Abs((short)(v[tl + 3] | v[tl + 4] << 8))).ToString(@"hh\:mm"); }
+                if (t == 0x2B) r.Text += "+00"; // datetimeoffset carries UTC date and time
                 break;
             case 0x24: r.Text = new Guid(v).ToString(); break;
             case 0xA5: case 0xAD: case 0x22: r.Text = "\\x" + Convert.ToHexString(v); break;
