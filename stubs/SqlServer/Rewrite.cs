@@ -31,7 +31,7 @@ class Rewrite
     public static string SchemaOf(string db, string schema) =>
         (string.Equals(db, Program.MainDb, StringComparison.OrdinalIgnoreCase) ? schema : db + "_" + schema).ToLowerInvariant();
 
-    public static List<Stmt> Translate(string text, List<P> ps, string db)
+    public static List<Stmt> Translate(string text, List<P> ps)
     {
         var rw = new Rewrite(ps);
         var parts = Split(rw.Mask(text));
@@ -50,7 +50,7 @@ class Rewrite
             else if (Regex.IsMatch(m, @"^\s*begin\s+tran", I)) st.Tx = 1;
             else if (Regex.IsMatch(m, @"^\s*commit\b", I)) st.Tx = 2;
             else if (Regex.IsMatch(m, @"^\s*rollback\b", I)) st.Tx = 3;
-            else st.Sql = rw.Unmask(rw.Conv(m, db));
+            else st.Sql = rw.Unmask(rw.Conv(m));
             res.Add(st);
         }
         return res;
@@ -135,7 +135,7 @@ class Rewrite
         return res;
     }
 
-    string Conv(string m, string db)
+    string Conv(string m)
     {
         m = Regex.Replace(m, @"\s*\bwith\s*\(\s*nolock\s*\)|\(\s*nolock\s*\)", " ", I);
         m = Regex.Replace(m, @"^(\s*)insert\s+(?!into\b)", "$1INSERT INTO ", I);

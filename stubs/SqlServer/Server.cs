@@ -267,7 +267,7 @@ class Session
     {
         int tok = rpc ? 0xFF : 0xFD;
         List<Stmt> sts;
-        try { sts = Rewrite.Translate(text, ps, db); }
+        try { sts = Rewrite.Translate(text, ps); }
         catch (Exception e) { Fail(w, tok, e.Message, text, null); return false; }
         foreach (var st in sts)
         {
