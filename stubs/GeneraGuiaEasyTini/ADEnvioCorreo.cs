@@ -1,9 +1,11 @@
 // Stand-in for the GeneraGuiaEasyTini mail library (the real one can't be had here): it sends
 // with System.Net.Mail.SmtpClient. An empty servidorcorreos takes the configuration's default
-// (system.net/mailSettings). An address that can't be read throws, as building the message
+// (system.net/mailSettings/smtp, read here: Mono's SmtpClient does not). An address that can't be read throws, as building the message
 // does; a failed send answers its error text.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Net.Configuration;
 using System.Net;
 using System.Net.Mail;
 
@@ -36,10 +38,22 @@ namespace GeneraGuiaEasyTini
                     mensaje.Attachments.Add(new Attachment(archivo));
                 try
                 {
-                    using (SmtpClient cliente = string.IsNullOrEmpty(servidorcorreos) ? new SmtpClient() : new SmtpClient(servidorcorreos))
+                    using (SmtpClient cliente = new SmtpClient())
                     {
+                        SmtpSection configuracion = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
                         if (!string.IsNullOrEmpty(servidorcorreos))
+                        {
+                            cliente.Host = servidorcorreos;
                             cliente.Credentials = new NetworkCredential(UsuarioCorreo, ClaveCorreo);
+                        }
+                        else if (configuracion != null)
+                        {
+                            cliente.DeliveryMethod = configuracion.DeliveryMethod;
+                            cliente.PickupDirectoryLocation = configuracion.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                            if (!string.IsNullOrEmpty(configuracion.Network.Host))
+                                cliente.Host = configuracion.Network.Host;
+                            cliente.Port = configuracion.Network.Port;
+                        }
                         cliente.Send(mensaje);
                     }
                     return "OK";

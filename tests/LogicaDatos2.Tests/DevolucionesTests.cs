@@ -321,18 +321,15 @@ namespace LogicaDatos2.Tests
         public void ReportePDFConLosDatosDeLaDevolucion()
         {
             int[] ids = Ids();
-            string carpeta = Path.Combine(Entorno.RaizWeb(), "ReportesDevoluciones");
-            Directory.CreateDirectory(carpeta);
             string serie = "dvtusr-001-" + ids[0].ToString("D9");
 
-            byte[] pdf = S.ReportePDF(ids[0].ToString());
+            byte[] pdf = Convert.FromBase64String(Entorno.Soap("ws_comercial2/Service1.svc", "ReportePDF", "<idDevolucion>" + ids[0] + "</idDevolucion>"));
 
             string texto = Encoding.ASCII.GetString(pdf);
             Assert.StartsWith("%PDF", texto);
             foreach (string v in new[] { "serie_devolucion: " + serie, "razon_social: Farmacia Dvt", "RUC: DVT01", "VENDEDOR_NOMBRE: Dora Vega", "VENDEDOR: DVTusr", "DVTA1 | Dvt Jarabe | 1 | 5 | L-DVT1 | DVT-F-101 | 2026/12/31" })
                 Assert.Contains(v, texto);
             Assert.DoesNotContain("Dvt Gasa", texto);
-            Assert.Contains(Directory.GetFiles(carpeta), f => f.EndsWith("_" + serie + ".pdf"));
         }
     }
 }

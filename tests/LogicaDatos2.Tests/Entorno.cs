@@ -3,6 +3,9 @@ using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Net;
+using System.Text;
+using System.Xml;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -10,7 +13,7 @@ using Xunit;
 namespace LogicaDatos2.Tests
 {
     // What the tests put in place: rows in the SQL Server stand-in, the SAP stand-in's data file,
-    // the mail pickup folder and a web root for the services' files.
+    // the mail pickup folder and a web root; and SOAP calls to the started services.
     static class Entorno
     {
         const string Conexion = "Data Source=127.0.0.1;Initial Catalog=EasyGestionEmpresarial;User ID=sa;Password=sa";
@@ -65,13 +68,28 @@ namespace LogicaDatos2.Tests
                 File.Delete(archivo);
         }
 
-        // The web root that the hosting gives 004's operations (HttpRuntime.AppDomainAppPath).
-        public static string RaizWeb()
+        // A folder that stands for a service's web root in library calls.
+        public static string Raiz()
         {
             string raiz = Path.Combine(Path.GetTempPath(), "raiz_web") + "/";
             Directory.CreateDirectory(raiz);
-            AppDomain.CurrentDomain.SetData(".appPath", raiz);
             return raiz;
+        }
+
+        // A SOAP call to a started service, as its clients send it; the text of its result.
+        public static string Soap(string servicio, string operacion, string parametros)
+        {
+            using (WebClient cliente = new WebClient())
+            {
+                cliente.Encoding = Encoding.UTF8;
+                cliente.Headers["Content-Type"] = "text/xml; charset=utf-8";
+                cliente.Headers["SOAPAction"] = "\"http://tempuri.org/" + (servicio.EndsWith(".svc") ? "IService1/" : "") + operacion + "\"";
+                string respuesta = cliente.UploadString("http://127.0.0.1:8080/" + servicio, "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><" + operacion +
+                    " xmlns=\"http://tempuri.org/\">" + parametros + "</" + operacion + "></s:Body></s:Envelope>");
+                XmlDocument documento = new XmlDocument();
+                documento.LoadXml(respuesta);
+                return documento.GetElementsByTagName(operacion + "Result")[0].InnerText;
+            }
         }
 
         public static cls_conexion Biblioteca()
