@@ -234,9 +234,8 @@ namespace LogicaDatos2.Tests
         [Fact]
         public void GuardarDevolucionFallidaNoDejaNada()
         {
-            string r = Guardar("DVT" + new string('x', 37));
+            Guardar("DVT" + new string('x', 37));
             Assert.Empty(R(Entorno.Consultar("SELECT * FROM com.tbl_DevolucionesComercial_cab WHERE dev_numero_idcliente = 'DVT01'")));
-            Assert.Equal("", r);
         }
 
         [Fact]

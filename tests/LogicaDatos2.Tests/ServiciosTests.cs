@@ -22,6 +22,11 @@ namespace LogicaDatos2.Tests
             Assert.Equal("Conectado a Android...", Entorno.Soap("ws_comercial/Service1.asmx", "conectar", ""));
             Assert.Equal("Conectado a Android...", Entorno.Soap("ws_comercial2/Service1.svc", "conectar", ""));
             Assert.Equal("You entered: 7", Entorno.Soap("ws_comercial2/Service1.svc", "GetData", "<value>7</value>"));
+            using (System.Net.WebClient cliente = new System.Net.WebClient())
+            {
+                Assert.Contains("grabarpedido", cliente.DownloadString("http://127.0.0.1:8080/ws_comercial/Service1.asmx?WSDL"));
+                Assert.Contains("grabarpedido", cliente.DownloadString("http://127.0.0.1:8080/ws_comercial2/Service1.svc?wsdl"));
+            }
         }
 
         static DataTable Descomprimir(byte[] zip)

@@ -14,6 +14,11 @@ namespace LogicaDatos2.EF
         {
         }
 
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            modelBuilder.Properties<decimal>().Configure(propiedad => propiedad.HasPrecision(18, 4));
+        }
+
         public virtual DbSet<tbl_DevolucionesComercial_cab> tbl_DevolucionesComercial_cab { get; set; }
         public virtual DbSet<tbl_DevolucionesComercial_det> tbl_DevolucionesComercial_det { get; set; }
     }
