@@ -63,8 +63,10 @@ case "${1:-}" in
   pruebas)
     compilar && iniciar || { detener; exit 1; }
     mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-      "$raiz/tests/LogicaDatos2.Tests/bin/Debug/net48/LogicaDatos2.Tests.dll"
-    rc=$?
+      "$raiz/tests/LogicaDatos2.Tests/bin/Debug/net48/LogicaDatos2.Tests.dll" | tee $estado/pruebas.log
+    rc=${PIPESTATUS[0]}
+    grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*' $estado/pruebas.log |
+      awk -F'[:,] *' '{ print $2 - $4 - $6 " passed, " $4 + $6 " failed" }'
     detener
     exit $rc ;;
   *) echo "uso: bash comercial.sh pruebas|iniciar|detener" >&2; exit 2 ;;
