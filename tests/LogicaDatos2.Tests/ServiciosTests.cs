@@ -139,7 +139,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal("SAP", servicio.TipoEjecucion("COMERCIALDESCONECTADO").Rows[0]["eje_ejecucion"]);
             Assert.True(servicio.EsSAP("COMERCIALDESCONECTADO"));
             Assert.False(servicio.EsSAP("OTRO"));
-            Assert.False(new ws_comercial.Service1().EsSAP("OTRO"));
+            Assert.Equal("false", Entorno.Soap("ws_comercial/Service1.asmx", "EsSAP", "<sistema>OTRO</sistema>"));
         }
 
         // Job 9: sellers and clients.
