@@ -76,7 +76,9 @@ namespace LogicaDatos2.Tests
             return raiz;
         }
 
-        // A SOAP call to a started service, as its clients send it; the text of its result.
+        // A SOAP call to a started service, as its clients send it; the text of its result. Operations
+        // that touch System.Web (003's WebService, 004's HttpRuntime paths) are reached this way: in
+        // the test domain they would switch Mono's configuration to the web one.
         public static string Soap(string servicio, string operacion, string parametros)
         {
             using (WebClient cliente = new WebClient())

@@ -122,11 +122,11 @@ namespace LogicaDatos2.Tests
                 imagen.Save(png, ImageFormat.Png);
             Entorno.Ejecutar("INSERT INTO Catalogo.dbo.CAT_FotoArticulo (fot_id_foto, fot_medio_foto) VALUES (5, @p0)", png.ToArray());
 
-            byte[] jpeg = servicio.imagenbajar("5");
+            byte[] jpeg = Convert.FromBase64String(Entorno.Soap("ws_comercial2/Service1.svc", "imagenbajar", "<idfoto>5</idfoto>"));
 
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg.Take(2));
-            Assert.Null(servicio.imagenbajar("6"));
-            Assert.Null(servicio.imagenbajar("5 or 1=1"));
+            Assert.Null(Entorno.Biblioteca().foto("6"));
+            Assert.Null(Entorno.Biblioteca().foto("5 or 1=1"));
         }
 
         // Job 3: execution mode.
