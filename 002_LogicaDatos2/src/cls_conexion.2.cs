@@ -33,7 +33,7 @@ namespace LogicaDatos2
                     if (Execs.Equals("SAP")) sap = true;
                 }
                 DataTable pedidos = ds.Tables[0].Copy();
-                DataTable Nquery = EjecturaSQL("select max(convert(decimal(20,0),isnull(numero_ordenpedido,0))) from dbo.com_orden_pedidos (NOLOCK) ", "com_orden_pedidos");
+                DataTable Nquery = EjecturaSQL("select isnull(max(convert(decimal(20,0),numero_ordenpedido)),0) from dbo.com_orden_pedidos (NOLOCK) ", "com_orden_pedidos");
                 String quer = Nquery.Rows[0][0].ToString();
                 // The next order number is the current maximum plus one. On an empty table, isnull
                 // gives 0, so the first order is 1.

@@ -24,7 +24,6 @@ namespace LogicaDatos2.Tests
             E("DELETE FROM dbo.tbl_unidadmedida WHERE idunidadmedida LIKE 'PDX%'");
             E("DELETE FROM dbo.tbl_clientes WHERE numero_idcliente LIKE 'PDX%'");
             E("DELETE FROM cli.tbl_ClienteSAP WHERE cct_numero_id_cliente LIKE 'PDX%'");
-            E("INSERT INTO dbo.com_orden_pedidos (numero_ordenpedido, numero_idcliente, estado_pedido, total) VALUES (880000, 'PDX0', 'N', 1)");
             E("INSERT INTO dbo.tbl_unidadmedida (idunidadmedida, abreviatura) VALUES ('PDXU', 'UN')");
             E("INSERT INTO dbo.tbl_clientes (tipo_idcliente, numero_idcliente, vendedor, cod_ciudad, venta_minima_pedido) VALUES ('R', 'PDXC1', 'PDXV', '01', 1)");
             E("INSERT INTO cli.tbl_ClienteSAP (cct_numero_id_cliente, cct_codigo_sap) VALUES ('PDXC1', 'PDXSAP1')");
@@ -86,11 +85,11 @@ namespace LogicaDatos2.Tests
 
         static DataTable SinStock() { return Q("SELECT * FROM dbo.com_articulos_sin_stock WHERE codigo LIKE 'PDX%' ORDER BY codigo"); }
 
-        // Job 4: a local-mode order below the client's minimum.
+        // Job 4: a local-mode order below the client's minimum, the first on an empty com_orden_pedidos.
         [Fact]
         public void GrabarPedidoLocalGuardaEnEstadoPConTotalesYFaltantes()
         {
-            long siguiente = Convert.ToInt64(Q("SELECT MAX(numero_ordenpedido) FROM dbo.com_orden_pedidos").Rows[0][0]) + 1;
+            const int siguiente = 1;
 
             string r = Grabar(Pedido(1000m, L("PDX1", 10, descuento: 10m), L("PDX2", 5), L("PDX3", 1, 5m, iva: 0)));
 
@@ -106,7 +105,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal(5m, c["base_siniva"]);
             Assert.Equal(10m, c["descuentos"]);
             Assert.Equal("PDX-OC1", c["opd_codigo_oc"]);
-            Assert.Equal(new[] { "PDX1", "PDX3" }, Q("SELECT codigo_articulo FROM dbo.com_detalle_ordenpedido WHERE numero_ordenpedido = @p0 ORDER BY numero_item", (int)siguiente)
+            Assert.Equal(new[] { "PDX1", "PDX3" }, Q("SELECT codigo_articulo FROM dbo.com_detalle_ordenpedido WHERE numero_ordenpedido = @p0 ORDER BY numero_item", siguiente)
                 .Rows.Cast<DataRow>().Select(f => (string)f[0]));
             DataRow s = SinStock().Rows.Cast<DataRow>().Single();
             Assert.Equal("PDX2", s["codigo"]);
