@@ -47,7 +47,10 @@ http {
   }
 }
 CONF
-  nginx -c $estado/nginx/nginx.conf && esperar 8080 && esperar 9001 && esperar 9002
+  # ws_comercial2's WCF host opens on its first request; requests waiting for it then reach Mono's
+  # unlocked request queue together and some are lost, so one request opens it before any client.
+  nginx -c $estado/nginx/nginx.conf && esperar 8080 && esperar 9001 && esperar 9002 &&
+    curl -sf -o /dev/null --max-time 120 "http://127.0.0.1:8080/ws_comercial2/Service1.svc?wsdl"
 }
 
 detener() {
