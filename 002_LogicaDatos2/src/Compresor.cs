@@ -27,7 +27,7 @@ namespace LogicaDatos2
                         {
                             string[] arch = file.Split('\\');
                             string archivoCargar = arch[arch.Length - 1];
-                            archivoCargar = archivoCargar.Split('.')[0];
+                            archivoCargar = Path.GetFileNameWithoutExtension(archivoCargar);
                             ZipEntry entry = new ZipEntry(Path.GetFileName(Direccion + archivoCargar + ".XML"));
                             entry.DateTime = DateTime.Now;
                             OutputStream.PutNextEntry(entry);
@@ -47,6 +47,7 @@ namespace LogicaDatos2
                                 catch
                                 {
                                     fs.Close();
+                                    throw;
                                 }
                             }
                         }
@@ -165,14 +166,24 @@ namespace LogicaDatos2
         {
             ZipInputStream s = new ZipInputStream(File.OpenRead(zip));
             ZipEntry theEntry;
+            FileStream streamWriter = null;
             try
             {
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
-                    FileStream streamWriter;
+                    // Each entry is written inside Direccion, in its own subfolder.
+                    string destino = Path.GetFullPath(Direccion + theEntry.Name);
+                    if (!destino.StartsWith(Path.GetFullPath(Direccion)))
+                    {
+                        s.Close();
+                        return false;
+                    }
+                    Directory.CreateDirectory(Path.GetDirectoryName(destino));
+                    if (theEntry.IsDirectory)
+                        continue;
                     try
                     {
-                        streamWriter = File.Create(Direccion + theEntry.Name);
+                        streamWriter = File.Create(destino);
                     }
                     catch
                     {
@@ -203,6 +214,8 @@ namespace LogicaDatos2
             }
             catch (Exception ex)
             {
+                if (streamWriter != null)
+                    streamWriter.Close();
                 File.OpenRead(zip).Close();
                 s.CloseEntry();
                 s.Close();

@@ -20,6 +20,7 @@ namespace LogicaDatos2.Tests
             string origen = Carpeta("origen");
             File.WriteAllText(origen + "tbl_a.XML", "<a>1</a>");
             File.WriteAllText(origen + "tbl_b.XML", "<b>2</b>");
+            File.WriteAllText(origen + "tbl_c.v2.XML", "<c>3</c>");
 
             Assert.True(Compresor.Comprimir(origen, "paquete"));
 
@@ -27,6 +28,7 @@ namespace LogicaDatos2.Tests
             Assert.True(Compresor.Descomprimir(destino, origen + "paquete.ZIP", ""));
             Assert.Equal("<a>1</a>", File.ReadAllText(destino + "tbl_a.XML"));
             Assert.Equal("<b>2</b>", File.ReadAllText(destino + "tbl_b.XML"));
+            Assert.Equal("<c>3</c>", File.ReadAllText(destino + "tbl_c.v2.XML"));
             string destinoPV = Carpeta("destinoPV");
             Assert.True(Compresor.DescomprimirPV(origen + "paquete.ZIP", destinoPV, ""));
             Assert.Equal("<b>2</b>", File.ReadAllText(destinoPV + "tbl_b.XML"));
@@ -57,6 +59,9 @@ namespace LogicaDatos2.Tests
             string destino = Carpeta("todos_destino");
             Assert.True(Compresor.DescomprimirPV(zip, destino, ""));
             Assert.Equal("lib", File.ReadAllText(destino + "sub\\lib.dll"));
+            string destinoSub = Carpeta("todos_sub");
+            Assert.True(Compresor.Descomprimir(destinoSub, zip, ""));
+            Assert.Equal("lib", File.ReadAllText(destinoSub + "sub\\lib.dll"));
         }
 
         [Fact]
