@@ -9,6 +9,7 @@ using System.Drawing;
 using System.IO;
 using System.Collections;
 using System.Security.Cryptography;
+using System.Text.RegularExpressions;
 using LogicaDatos2.ServicioConectadoSAP;
 
 namespace LogicaDatos2
@@ -66,6 +67,18 @@ namespace LogicaDatos2
             return Path.GetFullPath(ruta).StartsWith(baseCompleta, StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// A statement that a client sends runs only when it is one query: it starts with SELECT
+        /// and, outside its quoted values, holds no other statement, no comment and no word that
+        /// writes, runs a procedure or ends the query.
+        /// </summary>
+        public static bool EsConsulta(string sql)
+        {
+            string texto = Regex.Replace(sql ?? "", "'[^']*'", "''");
+            return Regex.IsMatch(texto, @"^\s*SELECT\b", RegexOptions.IgnoreCase)
+                && !Regex.IsMatch(texto, @";(?!\s*$)|--|/\*|\b(INSERT|UPDATE|DELETE|MERGE|DROP|ALTER|CREATE|TRUNCATE|EXEC|EXECUTE|INTO|GRANT|REVOKE|DENY|BACKUP|RESTORE|SHUTDOWN|KILL|DBCC|RECONFIGURE|WAITFOR|OPENROWSET|OPENDATASOURCE|OPENQUERY|BULK|DECLARE|SET|USE|BEGIN|COMMIT|ROLLBACK)\b", RegexOptions.IgnoreCase);
+        }
+
         #endregion
 
         public DataTable MotivosRetencion()
@@ -83,7 +96,7 @@ namespace LogicaDatos2
         {
             string msServerPath = rootCompleted + "\\archivos\\" + maquina + "\\";
 
-            if (!DentroDeCarpeta(rootCompleted + "\\archivos\\", msServerPath) || !DentroDeCarpeta(msServerPath, msServerPath + tabla + ".XML"))
+            if (!DentroDeCarpeta(rootCompleted + "\\archivos\\", msServerPath) || !DentroDeCarpeta(msServerPath, msServerPath + tabla + ".XML") || !EsConsulta(sql))
                 return null;
 
             if (!Directory.Exists(msServerPath)) Directory.CreateDirectory(msServerPath);
@@ -94,7 +107,7 @@ namespace LogicaDatos2
                 return null;
             if (dt.Rows.Count == 0)
             {
-                sql = sql.Replace("SELECT", "SELECT TOP 1");
+                sql = Regex.Replace(sql, "SELECT", "SELECT TOP 1", RegexOptions.IgnoreCase);
                 if (tabla.Equals("com_usuarios"))
                 {
                     sql = "SELECT * FROM v_com_bajar_Usuarios where NombreCorto='prueba'";
@@ -102,13 +115,15 @@ namespace LogicaDatos2
             }
 
             dt = EjecturaSQL(sql, tabla);
+            if (dt == null)
+                return null;
 
             #region Verificacion STOCK
             if (tabla.Equals("tbl_articulos"))
             {
                 var dtEjecucion = TipoEjecucion("COMERCIALDESCONECTADO");
                 bool sapFlag = false;
-                if (dtEjecucion.Rows.Count > 0)
+                if (dtEjecucion != null && dtEjecucion.Rows.Count > 0)
                 {
                     string tipoe = dtEjecucion.Rows[0]["eje_ejecucion"].ToString();
                     if (tipoe.Equals("SAP"))

@@ -281,7 +281,7 @@ namespace ws_comercial2
         public DataTable CargarTRM(string trm)
         {
             cls_conexion cls_conexion = new cls_conexion(Servidor, BaseDatos, Usuario, Clave);
-            return cls_conexion.EjecturaSQL(trm, "tbl");
+            return cls_conexion.EsConsulta(trm) ? cls_conexion.EjecturaSQL(trm, "tbl") : null;
         }
 
         public DataTable EmailVendedor(string nombreUsuario)

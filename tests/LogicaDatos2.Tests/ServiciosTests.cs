@@ -55,6 +55,7 @@ namespace LogicaDatos2.Tests
                 Assert.Equal(3, usuarios.Rows.Count);
                 Assert.Contains("NombreCorto", usuarios.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             }
+            Assert.Null(Entorno.Biblioteca().archivo(Entorno.Raiz(), "SELECT * FROM tbl_que_no_existe", "tbl_que_no_existe", "MAQ1"));
         }
 
         [Fact]
@@ -66,6 +67,7 @@ namespace LogicaDatos2.Tests
             Entorno.Ejecutar("INSERT INTO tbl_bodegas (idbodega, nombre) VALUES ('001', 'A'), ('002', 'B')");
 
             Assert.Single(Descomprimir(Entorno.Biblioteca().archivo(raiz, "SELECT * FROM tbl_bodegas", "tbl_bodegas", "MAQ2")).Rows);
+            Assert.Single(Descomprimir(Entorno.Biblioteca().archivo(raiz, "select * from tbl_bodegas", "tbl_bodegas", "MAQ2")).Rows);
             DataTable usuarios = Descomprimir(Entorno.Biblioteca().archivo(raiz, "SELECT * FROM com_usuarios", "com_usuarios", "MAQ2"));
             Assert.Equal("prueba", usuarios.Rows.Cast<DataRow>().Single()["NombreCorto"]);
         }
