@@ -12,12 +12,12 @@ namespace ws_comercial2
     {
         private static readonly string Servidor = ConfigurationManager.AppSettings["Servidor"];
         private const string BaseDatos = "EasyGestionEmpresarial";
-        private const string Usuario = "sa";
-        private const string Clave = "<database-password>";
+        private static readonly string Usuario = ConfigurationManager.AppSettings["Usuario"];
+        private static readonly string Clave = ConfigurationManager.AppSettings["Clave"];
 
         private static readonly string ServidorComercial = ConfigurationManager.AppSettings["ServidorComercial"];
-        private const string UsuarioComercial = "app_ComDesc";
-        private const string ClaveComercial = "<database-password-comercial>";
+        private static readonly string UsuarioComercial = ConfigurationManager.AppSettings["UsuarioComercial"];
+        private static readonly string ClaveComercial = ConfigurationManager.AppSettings["ClaveComercial"];
 
         public string GetData(int value)
         {
