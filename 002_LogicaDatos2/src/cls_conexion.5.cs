@@ -216,22 +216,26 @@ where usuario is not null and usuario = '" + EscaparComillas(nombreUsuario) + @"
                                            ('" + EscaparComillas(fila[0]) + @"'
                                            ,'" + EscaparComillas(fila[1]) + @"'
                                            ,'" + EscaparComillas(fila[2]) + @"'
-                                           ," + fila[3] + @"
+                                           ,@valor
                                            ,'" + EscaparComillas(depSecuencial) + @"'
                                            ,'" + EscaparComillas(depCuenta) + @"'
-                                           ," + fila[7] + @"
+                                           ,@documento
                                            ,CONVERT(VARCHAR, '" + EscaparComillas(fila[8]) + @"', 101)
                                            ,getdate()
-                                           ," + fila[9] + @"
+                                           ,@orden
                                             ) ";
                     comando.CommandText = SQL_Annual_Sales;
+                    comando.Parameters.Clear();
+                    comando.Parameters.AddWithValue("@valor", fila[3]);
+                    comando.Parameters.AddWithValue("@documento", fila[7]);
+                    comando.Parameters.AddWithValue("@orden", fila[9]);
                     comando.ExecuteNonQuery();
                     listaRecibos.Add(fila[0].ToString());
 
                     var xxxd = "";
                     if (recibosNoRegistrados.FirstOrDefault(x => x == fila[0].ToString()) != null)
                     {
-                        xxxd = @" update [ZalvenorEmpresarial].[dbo].[com_tbl_RegistroReciboPago]  set rrp_estado_deposito = 'PENDIENTE DEPOSITO' where rrp_secuencial = '" + EscaparComillas(fila[0]) + "' and rrp_orden = " + fila[9] + "";
+                        xxxd = @" update [ZalvenorEmpresarial].[dbo].[com_tbl_RegistroReciboPago]  set rrp_estado_deposito = 'PENDIENTE DEPOSITO' where rrp_secuencial = '" + EscaparComillas(fila[0]) + "' and rrp_orden = @orden";
                         comando.CommandText = xxxd;
                         comando.ExecuteNonQuery();
                     }
@@ -352,8 +356,10 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
                   + "','" + EscaparComillas(fila[7]) + "','" + EscaparComillas(fila[8]) + "','" + EscaparComillas(fila[9]) + "','" + EscaparComillas(fila[10]) + "','" + EscaparComillas(fila[11]) + "','" + EscaparComillas(fila[12]) + "','" + EscaparComillas(fila[13]) + "'"
                   + ",CONVERT(VARCHAR, '" + EscaparComillas(fila[14]) + "', 101),'" + EscaparComillas(fila[15]) + "','" + EscaparComillas(fila[16]) + "','" + EscaparComillas(fila[17]) + "','" + EscaparComillas(fila[18])
                   + "',GetDate(),'" + EscaparComillas(fila[19]) + "','" + EscaparComillas(fila[20]) + "','" + EscaparComillas(fila[21]) + "',CONVERT(VARCHAR, '" + EscaparComillas(fila[22]) + "', 101),'" + EscaparComillas(fila[23]) + "'"
-                  + ",'" + EscaparComillas(fila[24]) + "','" + EscaparComillas(fila[25]) + "','" + EscaparComillas(fila[26]) + "', " + (fila[27].ToString() == "" ? "0" : fila[27]) + ", '" + EscaparComillas(fila[28]) + "' ) ";
+                  + ",'" + EscaparComillas(fila[24]) + "','" + EscaparComillas(fila[25]) + "','" + EscaparComillas(fila[26]) + "', @orden, '" + EscaparComillas(fila[28]) + "' ) ";
                         comando.CommandText = sql;
+                        comando.Parameters.Clear();
+                        comando.Parameters.AddWithValue("@orden", fila[27].ToString() == "" ? "0" : fila[27]);
                         comando.ExecuteNonQuery();
                     }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace LogicaDatos2.Tests
@@ -364,11 +366,11 @@ namespace LogicaDatos2.Tests
         }
 
         // Job 8: deposits.
-        static DataTable Deposito(string sec, string valor = "10", string orden = "1")
+        static DataTable Deposito(string sec, object valor = null, string orden = "1")
         {
             DataTable t = new DataTable("deposito");
-            for (int i = 0; i < 10; i++) t.Columns.Add("c" + i);
-            t.Rows.Add(new object[] { sec, "CBR7C1", "Cliente CBR", valor, "PICHINCHA", "", "3257214904", "123", "2024-03-01", orden });
+            for (int i = 0; i < 10; i++) t.Columns.Add("c" + i, i == 3 && valor != null ? valor.GetType() : typeof(string));
+            t.Rows.Add(new object[] { sec, "CBR7C1", "Cliente CBR", valor ?? "10", "PICHINCHA", "", "3257214904", "123", "2024-03-01", orden });
             return t;
         }
 
@@ -408,7 +410,10 @@ namespace LogicaDatos2.Tests
         public void InsertarDepositosCompleta()
         {
             Recibo("CBR-811");
-            Assert.Equal("OK", Ws.InsertarDepositos(Deposito("CBR-811", "10.25"), ""));
+            CultureInfo cultura = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("es-EC");
+            try { Assert.Equal("OK", Ws.InsertarDepositos(Deposito("CBR-811", 10.25m), "")); }
+            finally { Thread.CurrentThread.CurrentCulture = cultura; }
             DataRow d = Entorno.Consultar("SELECT * FROM com.tbl_DepositosRecibosCobro WHERE dep_secuencial = 'CBR-811'").Filas().Single();
             Assert.Equal(10.25m, D(d["dep_valor"]));
             Assert.Equal("3257214904", d["dep_cuenta"]);
