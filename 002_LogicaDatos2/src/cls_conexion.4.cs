@@ -109,8 +109,9 @@ where 1=1 ";
             // The units already returned come from two sources, merged by a full outer join on
             // invoice and product. The first is the commercial return records, excluding annulled
             // ones, counted as entero * valor_pos + unidad; for example, 2 packs and 5 units at 10
-            // per pack gives 25. The second is cantidad_devuelta on the invoice lines. isnull
-            // prefers the commercial figure when both exist.
+            // per pack gives 25. The second is cantidad_devuelta on the invoice lines, in packs,
+            // counted as cantidad_devuelta * valor_pos. isnull prefers the commercial figure when
+            // both exist.
             sql1 = sql1 + @"
                             ) z
 
@@ -133,7 +134,7 @@ from (
 
               FULL OUTER JOIN (
 
-               SELECT  F.serie_factura as ded_serie_factura, F.codigo_producto as ded_codigo_producto, F.cantidad_devuelta as totalunidades, valor_pos
+               SELECT  F.serie_factura as ded_serie_factura, F.codigo_producto as ded_codigo_producto, F.cantidad_devuelta * valor_pos as totalunidades, valor_pos
                  FROM 
                  ( 
                      SELECT dt.Compania, dt.Sucursal, dt.Oficina, dt.tipo_documento, dt.numero_factura, dt.codigo_producto, dt.secuencial, dt.cantidad - ISNULL(SUM(dfdev.cantidad),0)  cantidad, dt.precio, dt.descuento, dt.precio_total, dt.codigo_motivo, dt. 
@@ -333,7 +334,7 @@ from (
 
               FULL OUTER JOIN (
 
-               SELECT  F.serie_factura as ded_serie_factura, F.codigo_producto as ded_codigo_producto, F.cantidad_devuelta as totalunidades, valor_pos
+               SELECT  F.serie_factura as ded_serie_factura, F.codigo_producto as ded_codigo_producto, F.cantidad_devuelta * valor_pos as totalunidades, valor_pos
                  FROM 
                  ( 
                      SELECT dt.Compania, dt.Sucursal, dt.Oficina, dt.tipo_documento, dt.numero_factura, dt.codigo_producto, dt.secuencial, dt.cantidad - ISNULL(SUM(dfdev.cantidad),0)  cantidad, dt.precio, dt.descuento, dt.precio_total, dt.codigo_motivo, dt. 

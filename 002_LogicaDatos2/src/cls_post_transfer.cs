@@ -64,35 +64,39 @@ namespace LogicaDatos2
 
 
             CrystalReport1 reportDocument = new CrystalReport1();
+            try
+            {
+                // SE LE PASA LA DATA AL REPORTE
+                reportDocument.SetDataSource(myDataset);
+                reportDocument.SetDatabaseLogon("<db-user>", "<db-password>", @"reportdb.example", "EasygestionEmpresarial");
 
-            // SE LE PASA LA DATA AL REPORTE
-            reportDocument.SetDataSource(myDataset);
-            reportDocument.SetDatabaseLogon("<db-user>", "<db-password>", @"reportdb.example", "EasygestionEmpresarial");
+                // AGREGAR LOS PARAMATROS AL REPORTE
 
-            // AGREGAR LOS PARAMATROS AL REPORTE
-
-            reportDocument.SetParameterValue("serie_devolucion", dtMF.Rows[0]["dev_serie_devolucion"].ToString());
-            reportDocument.SetParameterValue("razon_social", dtMF.Rows[0]["NOMBRE"].ToString());
-            reportDocument.SetParameterValue("RUC", dtMF.Rows[0]["ruc"].ToString());            
-            reportDocument.SetParameterValue("DIRECCION", dtMF.Rows[0]["direccion"].ToString());            
-            reportDocument.SetParameterValue("fecha_emision", dtMF.Rows[0]["fecha_dev"].ToString());
+                reportDocument.SetParameterValue("serie_devolucion", dtMF.Rows[0]["dev_serie_devolucion"].ToString());
+                reportDocument.SetParameterValue("razon_social", dtMF.Rows[0]["NOMBRE"].ToString());
+                reportDocument.SetParameterValue("RUC", dtMF.Rows[0]["ruc"].ToString());            
+                reportDocument.SetParameterValue("DIRECCION", dtMF.Rows[0]["direccion"].ToString());            
+                reportDocument.SetParameterValue("fecha_emision", dtMF.Rows[0]["fecha_dev"].ToString());
 
 
-            //GUARDAR VENDEDOR
-            var cabecera = obtenerDevolucionCabecera(idDevolucion);
-            reportDocument.SetParameterValue("VENDEDOR_NOMBRE", cabecera.Rows[0]["VENDEDOR_NOMBRE"].ToString());
-            reportDocument.SetParameterValue("VENDEDOR", cabecera.Rows[0]["dev_usuario"].ToString());
+                //GUARDAR VENDEDOR
+                var cabecera = obtenerDevolucionCabecera(idDevolucion);
+                reportDocument.SetParameterValue("VENDEDOR_NOMBRE", cabecera.Rows[0]["VENDEDOR_NOMBRE"].ToString());
+                reportDocument.SetParameterValue("VENDEDOR", cabecera.Rows[0]["dev_usuario"].ToString());
 
-            //RUTA PARA EL REPORTE PDF
-            var pathPdf = pathRoot + "//ReportesDevoluciones//" + DateTime.Now.ToString("yyyyMMddmmss_") + dtMF.Rows[0]["dev_serie_devolucion"].ToString() + ".pdf";
-            reportDocument.ExportToDisk(ExportFormatType.PortableDocFormat, pathPdf);
+                //RUTA PARA EL REPORTE PDF
+                var pathPdf = pathRoot + "//ReportesDevoluciones//" + DateTime.Now.ToString("yyyyMMddHHmmss_") + dtMF.Rows[0]["dev_serie_devolucion"].ToString() + ".pdf";
+                reportDocument.ExportToDisk(ExportFormatType.PortableDocFormat, pathPdf);
 
-            // LEER EL PDF
-            var bytesPDF = System.IO.File.ReadAllBytes(pathPdf);
-
-            reportDocument.Close();
-            reportDocument.Dispose();
-            return bytesPDF;
+                // LEER EL PDF
+                var bytesPDF = System.IO.File.ReadAllBytes(pathPdf);
+                return bytesPDF;
+            }
+            finally
+            {
+                reportDocument.Close();
+                reportDocument.Dispose();
+            }
         }
 
         public string AnularDevolucion(int idDevolucion) {
@@ -146,6 +150,7 @@ namespace LogicaDatos2
             }     
 
             public DataTable ConsultaImpresiones(string numeroDevoluciones) {
+                string[] numeros = numeroDevoluciones.Split(',');
                 string sql =$@"
                              select distinct
                               cab.dev_padre
@@ -158,9 +163,9 @@ namespace LogicaDatos2
                               inner join tbl_tipodevclientes tp(nolock) on tp.tipo = cab.dev_tipo 
                               inner join [EasySeguridad].dbo.usuarios us(nolock) on us.nombrecorto = dev_usuario
                               inner join tbl_articulos ar(nolock) on ar.codigo = ded_codigo_producto
-                              where cab.dev_numero_devolucion in ({numeroDevoluciones}) ORDER BY dev_serie_devolucion";
+                              where cab.dev_numero_devolucion in ({string.Join(",", numeros.Select((n, i) => "@n" + i))}) ORDER BY dev_serie_devolucion";
                 DataTable dt = new DataTable("tbl_DevolucionesComercial_cab");
-                dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
+                dt = EjecutarConsultaParametrizada(sql, "tbl_DevolucionesComercial_cab", numeros.Select((n, i) => new SqlParameter("@n" + i, n.Trim())).ToArray());
     
             if (dt == null) {
                 dt = new DataTable("tbl_DevolucionesComercial_cab");
@@ -262,7 +267,7 @@ namespace LogicaDatos2
                     tblDevolucionesComercialDet.ded_fecha_expiracion = det.Rows[i]["fecha_expiracion"].ToString() == "" ? fechaInicial : Convert.ToDateTime(det.Rows[i]["fecha_expiracion"]);
                     tblDevolucionesComercialDet.ded_fecha_registro = DateTime.Now;
                     tblDevolucionesComercialDet.ded_lote = det.Rows[i]["lote"].ToString();
-                    tblDevolucionesComercialDet.ded_numero_detalle =  Convert.ToInt32(det.Rows[i]["entero_dev"].ToString());
+                    tblDevolucionesComercialDet.ded_numero_detalle = i + 1;
                     tblDevolucionesComercialDet.ded_precio_venta = Convert.ToDecimal(det.Rows[i]["ded_precio_venta"].ToString());
                     tblDevolucionesComercialDet.ded_serie_factura = det.Rows[i]["serie_factura"].ToString();
                     tblDevolucionesComercialDet.ded_total = Convert.ToDecimal(det.Rows[i]["ded_total"].ToString());
@@ -288,7 +293,7 @@ namespace LogicaDatos2
                 decimal descuentoDevolucionFinal= 0;
                     for (int i = 0; i < factura.Value.Count; i++)
                     {
-                        DataRow[] array = det.Select("codigo_producto = '" + factura.Value.ElementAt(i).ded_codigo_producto + "' and serie_factura = '" + factura.Value.ElementAt(i).ded_serie_factura + "'");
+                        DataRow[] array = { det.Rows[detalles.IndexOf(factura.Value.ElementAt(i))] };
 
                         decimal valor_pos = Convert.ToDecimal(array[0]["valor_pos"].ToString());
                         decimal precioUnidad = Math.Round( Convert.ToDecimal(array[0]["precio_total"].ToString()) / (Convert.ToDecimal(array[0]["cant"].ToString()) + Convert.ToDecimal(array[0]["bon"].ToString())),4);
@@ -390,9 +395,10 @@ namespace LogicaDatos2
 
                             dbTransaction.Commit();
                         }
-                        catch (Exception)
+                        catch (Exception e)
                         {
                             dbTransaction.Rollback();
+                            return e.Message;
                         }
                     }
                 }

@@ -62,11 +62,11 @@ namespace LogicaDatos2.Tests
             E("INSERT INTO com.tbl_DevolucionesComercial_det (dev_numero_devolucion, ded_codigo_producto, ded_serie_factura, ded_entero, ded_unidad) VALUES (@p0, @p1, @p2, @p3, @p4)", id, art, serie, entero, unidad);
         }
 
-        static string Guardar(string usuario = "DVTusr")
+        static string Guardar(string usuario = "DVTusr", object[][] filas = null)
         {
             Base();
             string[] n = { "codigo_producto", "serie_factura", "fecha_factura", "cant", "bon", "precio_total", "descuento", "valor_pos", "iva", "entero_dev", "unidad_dev", "lote", "fecha_expiracion" };
-            object[][] filas =
+            filas = filas ?? new[]
             {
                 new object[] { "DVTA1", "DVT-F-101", F("2024-04-01 10:00"), 3, 1, 40m, 4m, 10, 1, 1, 5, "L-DVT1", "2026-12-31" },
                 new object[] { "DVTA1", "DVT-F-102", F("2024-03-31 23:00"), 2, 0, 20m, 0m, 10, 1, 1, 0, "L-DVT2", "" },
@@ -142,7 +142,7 @@ namespace LogicaDatos2.Tests
             Cab(97110001, "DVT-F-101", "2024-05-31 23:00"); Lin(97110001, "DVT-F-101", "DVTA1");
             Devuelto("Pendiente", "DVT-F-101", "DVTA1", 1, 5);
             Devuelto("Anulado", "DVT-F-101", "DVTA1", 2, 0);
-            Cab(97110002, "DVT-F-102", "2024-05-01 00:00"); Lin(97110002, "DVT-F-102", "DVTA1", 12);
+            Cab(97110002, "DVT-F-102", "2024-05-01 00:00"); Lin(97110002, "DVT-F-102", "DVTA1", 1);
             Cab(97110003, "DVT-N-103", "2024-05-15 09:00", numDev: 97110002);
             Cab(97110004, "DVT-N-104", "2024-05-10 09:00"); Lin(97110004, "DVT-N-104", "DVTA1");
             Cab(97110005, "DVT-F-105", "2024-06-01 00:00"); Lin(97110005, "DVT-F-105", "DVTA1");
@@ -152,7 +152,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal(new[] { "DVT-F-101", "DVT-F-102" }, R(t).Select(r => r["serie_factura"].ToString()).OrderBy(x => x));
             DataRow a = De(t, "serie_factura", "DVT-F-101")[0], b = De(t, "serie_factura", "DVT-F-102")[0];
             Assert.Equal("2/5", a["disponible_entero"] + "/" + a["disponible_fraccion"]);
-            Assert.Equal("2/8", b["disponible_entero"] + "/" + b["disponible_fraccion"]);
+            Assert.Equal("3/0", b["disponible_entero"] + "/" + b["disponible_fraccion"]);
         }
 
         [Fact]
@@ -232,9 +232,24 @@ namespace LogicaDatos2.Tests
         }
 
         [Fact]
+        public void GuardarDevolucionMismoArticuloEnDosLotes()
+        {
+            object[][] filas =
+            {
+                new object[] { "DVTA2", "DVT-F-106", F("2024-04-01 10:00"), 3, 1, 40m, 0m, 10, 0, 1, 0, "L-DVT6", "" },
+                new object[] { "DVTA2", "DVT-F-106", F("2024-04-01 10:00"), 3, 1, 40m, 0m, 10, 0, 2, 0, "L-DVT7", "" },
+            };
+            int id = int.Parse(Guardar(filas: filas));
+
+            Assert.Equal(30m, (decimal)Entorno.Consultar("SELECT dev_subtotal FROM com.tbl_DevolucionesComercial_cab WHERE dev_numero_devolucion = @p0", id).Rows[0][0]);
+            DataRow[] d = R(Entorno.Consultar("SELECT * FROM com.tbl_DevolucionesComercial_det WHERE dev_numero_devolucion = @p0 ORDER BY ded_id", id));
+            Assert.Equal(new[] { "L-DVT6/10", "L-DVT7/20" }, d.Select(r => r["ded_lote"] + "/" + ((decimal)r["ded_total"]).ToString("0.##", CultureInfo.InvariantCulture)));
+        }
+
+        [Fact]
         public void GuardarDevolucionFallidaNoDejaNada()
         {
-            Guardar("DVT" + new string('x', 37));
+            Assert.DoesNotMatch("^[0-9-]*$", Guardar("DVT" + new string('x', 37)));
             Assert.Empty(R(Entorno.Consultar("SELECT * FROM com.tbl_DevolucionesComercial_cab WHERE dev_numero_idcliente = 'DVT01'")));
         }
 
