@@ -291,7 +291,7 @@ namespace LogicaDatos2
                                     + "' AND estado_pedido <> 'N' and opd_cargado_sap is null "
                                     + "and(opd_es_gratuito is null or opd_es_gratuito = '' or opd_es_gratuito = 'N') "
                                      + " and fecha_ingreso > '2021-01-01' "
-                                + "union "
+                                + "union all "
                                     + "SELECT ISNULL(SUM(total), 0) as total "
                                     + "FROM dbo.com_orden_pedidos(nolock) WHERE tipo_idcliente='" + tipoId.Replace("'", "''")
                                 + "' and numero_idcliente='" + idcliente.Replace("'", "''")

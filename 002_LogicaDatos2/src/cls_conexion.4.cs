@@ -383,6 +383,8 @@ from (
                     sql1 = sql1.Replace("[EasygestionEmpresarial].dbo.tbl_detallefact", "EasyGestionHistorico.dbo.tbl_detallefact_1");
                     DataTable tabla2 = new DataTable("tbl_tipodevclientes");
                     tabla2 = EjecturaSQL(sql1, "tbl_tipodevclientes");
+                    if (tabla2 == null)
+                        tabla2 = new DataTable("tbl_tipodevclientes");
 
                     foreach (DataRow dr in tabla2.Rows)
                     {
@@ -638,7 +640,7 @@ where a.codigo in (" + articulos + @")";
                         String resultado = ADEnvio.EnviarCorreo("sistemas.cobros@distribuidora.example", emailusu, "", cabecera, contenido, "");
                         if (resultado.Equals("OK"))
                         {
-                            return "Se envio Correctamente el Correo a los siguientes emails:\n" + emailusu1.Replace(";", "\n");
+                            return "Se envio Correctamente el Correo a los siguientes emails:\n" + emailusu.Replace(";", "\n");
                         }
                         else
                         {

@@ -171,7 +171,8 @@ where usuario is not null and usuario = '" + EscaparComillas(nombreUsuario) + @"
                 DataTable dt_me = new DataTable("tab_mail");
                 SQL_Annual_Sales = "select *from tbl_clientes where numero_idcliente='" + EscaparComillas(numero_idcliente) + "'";
                 dt_me = EjecturaSQL(SQL_Annual_Sales, "tbl_clientes");
-                email = dt_me.Rows[0]["email"].ToString().Trim();
+                if (dt_me != null && dt_me.Rows.Count > 0)
+                    email = dt_me.Rows[0]["email"].ToString().Trim();
 
                 return email;
             }
@@ -548,6 +549,8 @@ WHERE dep_nro_documento = '" + EscaparComillas(idDocumento) + "' AND dep_anio = 
             {
                 Codigos = Codigos.TrimEnd(new char[] { ' ', ',' });
             }
+            else
+                Codigos = "''";
 
             DataTable dtcabecera = new DataTable("com_bonificaciones");
             string sql = "SELECT * FROM v_com_bajar_bonificaciones with(nolock) where codigo in (" + Codigos + ") order by nivel_bonificacion";

@@ -46,7 +46,7 @@ namespace LogicaDatos2
             }
             catch (Exception e)
             {
-
+                throw;
             }
         }
         private void cerrarConexion()
@@ -381,7 +381,7 @@ namespace LogicaDatos2
             foreach (DataRow dr in dtpedido.Rows)
             {
                 subtotal += Convert.ToDecimal(dr["total"]);
-                descuentos += (decimal.Round(Convert.ToDecimal(dr["pvf"]) * Convert.ToDecimal(dr["cantidad_pedida"]) * decimal.Round(((Convert.ToDecimal(dr["descuento_especial"]) + Convert.ToDecimal(dr["descuento_convertibilidad"])) / 100), 2), 2));
+                descuentos += (decimal.Round(Convert.ToDecimal(dr["pvf"]) * Convert.ToDecimal(dr["cantidad_pedida"]) * decimal.Round(((Convert.ToDecimal(dr["descuento_especial"]) + Convert.ToDecimal(dr["descuento_convertibilidad"])) / 100), 4), 2));
                 if (dr["lleva_iva"].ToString().Equals("S") || dr["lleva_iva"].ToString().Equals("1"))
                     valor_con_iva += Convert.ToDecimal(dr["total"]);
                 else

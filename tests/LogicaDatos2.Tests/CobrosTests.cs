@@ -267,7 +267,7 @@ namespace LogicaDatos2.Tests
         public void SinGuardarReintentaSinCopia()
         {
             string r = Ws.enviaremail_cobros_singuardar("a@cbr.example", "copia invalida", asunto, "d", Tabla("CBR-706"));
-            Assert.Equal(Ok + "copia invalida", r);
+            Assert.Equal(Ok + "a@cbr.example", r);
             Assert.Contains("sistemas.cobros@distribuidora.example", Correo());
         }
 
