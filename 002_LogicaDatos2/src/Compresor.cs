@@ -172,8 +172,8 @@ namespace LogicaDatos2
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
                     // Each entry is written inside Direccion, in its own subfolder.
-                    string destino = Path.GetFullPath(Direccion + theEntry.Name);
-                    if (!destino.StartsWith(Path.GetFullPath(Direccion)))
+                    string destino = Direccion + theEntry.Name;
+                    if (!cls_conexion.DentroDeCarpeta(Direccion, destino))
                     {
                         s.Close();
                         return false;

@@ -59,7 +59,7 @@ namespace LogicaDatos2
             return valor == null ? null : valor.Replace("'", "''");
         }
 
-        private static bool DentroDeCarpeta(string carpeta, string ruta)
+        internal static bool DentroDeCarpeta(string carpeta, string ruta)
         {
             string baseCompleta = Path.GetFullPath(carpeta);
             if (!baseCompleta.EndsWith(Path.DirectorySeparatorChar.ToString()))
