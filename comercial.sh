@@ -24,10 +24,10 @@ iniciar() {
   esperar 8091 || return 1
   [ "${1:-}" = "--sin-web" ] && return 0
   local puerto=9001
-  for app in ws_comercial:003_wscomercial ws_comercial2:004_wscomercial2; do
-    nohup fastcgi-mono-server4 /applications=/${app%%:*}:"$raiz/${app#*:}/src" /socket=tcp:127.0.0.1:$puerto \
-      > $estado/${app%%:*}.log 2>&1 &
-    echo $! > $estado/${app%%:*}.pid
+  for app in ws_comercial ws_comercial2; do
+    nohup fastcgi-mono-server4 /applications=/$app:"$raiz/$app/src" /socket=tcp:127.0.0.1:$puerto \
+      > $estado/$app.log 2>&1 &
+    echo $! > $estado/$app.pid
     puerto=$((puerto + 1))
   done
   cat > $estado/nginx/nginx.conf <<CONF
