@@ -4,7 +4,7 @@ using Xunit;
 
 namespace LogicaDatos2.Tests
 {
-    // Job 15: archives (library calls).
+    // Archives (library calls).
     public class ArchivosTests
     {
         static string Carpeta(string nombre)

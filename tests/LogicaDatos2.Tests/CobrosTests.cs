@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LogicaDatos2.Tests
 {
-    // Jobs 6 (client receivables), 7 (collection receipts), 8 (deposits); own rows use CBR/cbr prefixes.
+    // Client receivables, collection receipts and deposits; own rows use CBR/cbr prefixes.
     static class Tablas
     {
         public static DataRow[] Filas(this DataTable t) => t.Rows.Cast<DataRow>().ToArray();
@@ -92,7 +92,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal(tipo, r["tipodocumento"]);
         }
 
-        // Job 6: client receivables.
+        // Client receivables.
         [Fact]
         public void FacturasClientesPendientesACreditoPorFecha()
         {
@@ -218,7 +218,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal(new[] { "CBR-NC1" }, Ws.NotasCreditoAlmacenadas().Where(d => d.StartsWith("CBR-NC")));
         }
 
-        // Job 7: collection receipts.
+        // Collection receipts.
         [Fact]
         public void CobrosGuardaYEnvia()
         {
@@ -365,7 +365,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal("ACTIVO", Rrp("CBR-762").Rows[0]["rrp_estado_secuencial"]);
         }
 
-        // Job 8: deposits.
+        // Deposits.
         static DataTable Deposito(string sec, object valor = null, string orden = "1")
         {
             DataTable t = new DataTable("deposito");

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LogicaDatos2.Tests
 {
-    // Jobs 11 and 12: returns and the return receipt PDF (ws_comercial2.Service1). Own rows: codes DVT*, company DVT.
+    // Returns and the return receipt PDF (ws_comercial2.Service1). Own rows: codes DVT*, company DVT.
     public class DevolucionesTests
     {
         static readonly ws_comercial2.Service1 S = new ws_comercial2.Service1();
@@ -92,7 +92,7 @@ namespace LogicaDatos2.Tests
 
         static DataRow[] De(DataTable t, string columna, string valor) { return R(t).Where(r => r[columna].ToString() == valor).ToArray(); }
 
-        // Job 11: catalogues
+        // Catalogues
         [Fact]
         public void TipoDevolucionesSoloCausasDCLIEXPyDCLIPN()
         {
@@ -134,7 +134,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal(15m, S.Iva());
         }
 
-        // Job 11: invoices that can be returned
+        // Invoices that can be returned
         [Fact]
         public void FacturasDevolucionUnidadesDevolvibles()
         {
@@ -209,7 +209,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal("DVT-F-501/DVTA1", r["serie_factura"] + "/" + r["codigo_producto"]);
         }
 
-        // Job 11: saving and annulling
+        // Saving and annulling
         static decimal[] Montos(DataRow r) { return new[] { "dev_subtotal", "dev_descuento", "dev_tarifa_12", "dev_tarifa_0", "dev_iva", "dev_total" }.Select(k => (decimal)r[k]).ToArray(); }
 
         [Fact]
@@ -270,7 +270,7 @@ namespace LogicaDatos2.Tests
             Assert.NotEqual("OK", r);
         }
 
-        // Job 11: reading returns back
+        // Reading returns back
         [Fact]
         public void CabeceraYDetallesDeLaDevolucion()
         {
@@ -330,7 +330,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal(13.2m, (decimal)r["dev_total"]);
         }
 
-        // Job 12: return receipt as PDF
+        // Return receipt as PDF
         [Fact]
         public void ReportePDFConLosDatosDeLaDevolucion()
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace LogicaDatos2.Tests
 {
-    // Jobs 4 and 5: save an order and simulate its partition. Own rows: articles/clients/orders PDX*.
+    // Saving an order and simulating its partition. Own rows: articles/clients/orders PDX*.
     public class PedidosTests
     {
         static readonly ws_comercial2.Service1 S = new ws_comercial2.Service1();
@@ -85,7 +85,7 @@ namespace LogicaDatos2.Tests
 
         static DataTable SinStock() { return Q("SELECT * FROM dbo.com_articulos_sin_stock WHERE codigo LIKE 'PDX%' ORDER BY codigo"); }
 
-        // Job 4: a local-mode order below the client's minimum, the first on an empty com_orden_pedidos.
+        // A local-mode order below the client's minimum, the first on an empty com_orden_pedidos.
         [Fact]
         public void GrabarPedidoLocalGuardaEnEstadoPConTotalesYFaltantes()
         {
@@ -113,7 +113,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal(5, s["cantidad"]);
         }
 
-        // Job 4 rules: lines refused.
+        // Lines refused.
         [Fact]
         public void PrecioSobreVeintePorCientoDelPvfRechazaElPedido()
         {
@@ -165,7 +165,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal(7, s["cantidad"]);
         }
 
-        // Job 4 rules: SAP stock, live and snapshot.
+        // SAP stock, live and snapshot.
         [Fact]
         public void ModoSapUsaElStockEnLineaDeSap()
         {
@@ -197,7 +197,7 @@ namespace LogicaDatos2.Tests
             finally { Entorno.Sap(""); }
         }
 
-        // Job 4 rules: duplicate order and unknown client.
+        // Duplicate order and unknown client.
         [Fact]
         public void PedidoRepetidoSeRechaza()
         {
@@ -214,7 +214,7 @@ namespace LogicaDatos2.Tests
             Assert.Empty(Q("SELECT * FROM dbo.com_orden_pedidos WHERE numero_idcliente = 'PDXNO'").Rows);
         }
 
-        // Job 4 rules: order states.
+        // Order states.
         [Fact]
         public void ArticuloRestringidoDaEstadoAC()
         {
@@ -273,7 +273,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal("", S.ProductosEstadoR(""));
         }
 
-        // Job 5: simulate the partition, nothing saved.
+        // Simulate the partition, nothing saved.
         [Fact]
         public void SimularParticionMarcaPedidoYFaltanteSinGuardar()
         {

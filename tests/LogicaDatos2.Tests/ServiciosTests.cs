@@ -10,12 +10,11 @@ using Xunit;
 
 namespace LogicaDatos2.Tests
 {
-    // Jobs 1, 2, 3, 9, 10, 13 and 14.
     public class ServiciosTests
     {
         readonly ws_comercial2.Service1 servicio = new ws_comercial2.Service1();
 
-        // Job 1: both services answer SOAP calls as their clients send them.
+        // Both services answer SOAP calls as their clients send them.
         [Fact]
         public void ServiciosResponden()
         {
@@ -40,7 +39,7 @@ namespace LogicaDatos2.Tests
             }
         }
 
-        // Job 2: offline download.
+        // Offline download.
         [Fact]
         public void ArchivoDevuelveLaTablaComprimida()
         {
@@ -131,7 +130,7 @@ namespace LogicaDatos2.Tests
             Assert.Null(Entorno.Biblioteca().foto("5 or 1=1"));
         }
 
-        // Job 3: execution mode.
+        // Execution mode.
         [Fact]
         public void TipoEjecucionYEsSapLeenLaFilaDelSistema()
         {
@@ -144,7 +143,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal("false", Entorno.Soap("ws_comercial/Service1.asmx", "EsSAP", "<sistema>OTRO</sistema>"));
         }
 
-        // Job 9: sellers and clients.
+        // Sellers and clients.
         [Fact]
         public void DatosDeVendedoresYClientes()
         {
@@ -169,7 +168,7 @@ namespace LogicaDatos2.Tests
             Assert.Empty(servicio.EmailVendedor("nadie").Rows);
         }
 
-        // Job 10: notices by mail.
+        // Notices by mail.
         [Fact]
         public void EnviaremailDejaUnCorreoParaCadaDestinatario()
         {
@@ -199,7 +198,7 @@ namespace LogicaDatos2.Tests
             Assert.Contains(Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("GUIA-77")), correo);
         }
 
-        // Job 13: catalogues and settings.
+        // Catalogues and settings.
         [Fact]
         public void CatalogosYAjustes()
         {
@@ -222,7 +221,7 @@ namespace LogicaDatos2.Tests
             Assert.Equal("1.0.0", servicio.ObtenerVersion());
         }
 
-        // Job 14: inventory count (library call).
+        // Inventory count (library call).
         static DataTable Articulos(params string[] estados)
         {
             DataTable articulos = new DataTable();
