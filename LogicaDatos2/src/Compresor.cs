@@ -192,7 +192,7 @@ namespace LogicaDatos2
                     }
                     int size = 4096;
 
-                    byte[] data = new byte[4096];
+                    byte[] data = new byte[size];
 
                     while (true)
                     {

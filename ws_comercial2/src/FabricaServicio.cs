@@ -30,8 +30,8 @@ namespace ws_comercial2
                     if (wsdl != null)
                         foreach (XmlSchema tipos in wsdl.Types.Schemas)
                             foreach (XmlSchemaObject incluido in tipos.Includes)
-                                if (incluido is XmlSchemaImport && ((XmlSchemaImport)incluido).Namespace == null)
-                                    ((XmlSchemaImport)incluido).Namespace = EspacioDataSet;
+                                if (incluido is XmlSchemaImport importado && importado.Namespace == null)
+                                    importado.Namespace = EspacioDataSet;
                 }
             };
             return host;
