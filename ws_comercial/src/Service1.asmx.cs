@@ -21,7 +21,6 @@ namespace ws_comercial
         [WebMethod]
         public byte[] imagenbajar(string idfoto)
         {
-            string var_ruta_str = Server.MapPath(".");
             LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
             byte[] var_archivo = con.foto(idfoto);
             return var_archivo;
@@ -59,8 +58,8 @@ namespace ws_comercial
         {
             string var_ruta_str = Server.MapPath(".");
             LogicaDatos2.cls_conexion con = new cls_conexion(ConfigurationManager.AppSettings["Servidor"], "EasyGestionEmpresarial", "sa", "<password>");
-            byte[] python = con.sistema(var_ruta_str, nombrearchivo, extencion);
-            return python;
+            byte[] archivo = con.sistema(var_ruta_str, nombrearchivo, extencion);
+            return archivo;
         }
 
         [WebMethod]

@@ -26,7 +26,6 @@ namespace ws_comercial2
 
         public byte[] imagenbajar(string  idfoto)
         {
-            string basePath = System.Web.HttpRuntime.AppDomainAppPath;
             cls_conexion csql = new cls_conexion(Servidor, BaseDatos, Usuario, Clave);
             return csql.foto(idfoto);
         }
