@@ -60,19 +60,19 @@ namespace LogicaDatos2
         public string enviarEmailDevolucionesFile(string emailusu, string emailusu1, string cabecera, string contenido,
             Dictionary<string, Byte[]> stream)
         {
-            string file88 = "";
+            string rutaArchivo = "";
             List<String> stringPath = new List<String>();
             try
             {
                 foreach (KeyValuePair<string, byte[]> entry in stream)
                 {
-                    file88 = AppDomain.CurrentDomain.BaseDirectory + entry.Key;
-                    stringPath.Add(file88);
-                    if (File.Exists(file88))
+                    rutaArchivo = AppDomain.CurrentDomain.BaseDirectory + entry.Key;
+                    stringPath.Add(rutaArchivo);
+                    if (File.Exists(rutaArchivo))
                     {
-                        File.Delete(file88);
+                        File.Delete(rutaArchivo);
                     }
-                    File.WriteAllBytes(file88, entry.Value);
+                    File.WriteAllBytes(rutaArchivo, entry.Value);
                 }
 
             }
@@ -110,15 +110,14 @@ namespace LogicaDatos2
             DataTable dt_vendedor = new DataTable("tab_v");
             try
             {
-                string SQL_Annual_Sales = "select * from tbl_vendedores where nombre_vendedor='" + EscaparComillas(nombrevendedor) + "'";
-                dt_vendedor = EjecturaSQL(SQL_Annual_Sales, "tbl_vendedores");
+                string sql = "select * from tbl_vendedores where nombre_vendedor='" + EscaparComillas(nombrevendedor) + "'";
+                dt_vendedor = EjecturaSQL(sql, "tbl_vendedores");
                 if (dt_vendedor == null || dt_vendedor.Rows.Count <= 0)
                     dt_vendedor = new DataTable("tab_nc");
                 return dt_vendedor;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
@@ -127,17 +126,16 @@ namespace LogicaDatos2
             DataTable dt_vendedor = new DataTable("tbl_vendedores");
             try
             {
-                string SQL_Annual_Sales = @"select nombre_vendedor, email_vendedor from tbl_vendedores as v (nolock) 
+                string sql = @"select nombre_vendedor, email_vendedor from tbl_vendedores as v (nolock) 
 inner join [dbo].[com_vendedores_bajar] cv(nolock) on v.codigo_vendedor = cv.codigo_vendedor
 where usuario is not null and usuario = '" + EscaparComillas(nombreUsuario) + @"'";
-                dt_vendedor = EjecturaSQL(SQL_Annual_Sales, "tbl_vendedores");
+                dt_vendedor = EjecturaSQL(sql, "tbl_vendedores");
                 if (dt_vendedor == null || dt_vendedor.Rows.Count <= 0)
                     dt_vendedor = new DataTable("tbl_vendedores");
                 return dt_vendedor;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
@@ -146,31 +144,29 @@ where usuario is not null and usuario = '" + EscaparComillas(nombreUsuario) + @"
             DataTable dt_vendedor = new DataTable("tab_v");
             try
             {
-                string SQL_Annual_Sales = "select codigo_vendedor,nombre_vendedor,email_vendedor," +
+                string sql = "select codigo_vendedor,nombre_vendedor,email_vendedor," +
                     "descripcion as ejecutivocuenta,email as emailejecutivo,nombrecorto, ecc_telefono, ecc_extencion from tbl_vendedores as v (nolock) " +
                     "left join tbl_ejecutivo_cuenta_clientes as cc (nolock) " +
                     "on codigo_ejecutivo_cuenta=id_ejecutivo_cuenta_clientes " +
                     "where codigo_vendedor in (" + ListaEntreComillas(codigovendedor) + ")"; 
-                dt_vendedor = EjecturaSQL(SQL_Annual_Sales, "tbl_vendedores");
+                dt_vendedor = EjecturaSQL(sql, "tbl_vendedores");
                 if (dt_vendedor == null || dt_vendedor.Rows.Count <= 0)
                     dt_vendedor = new DataTable("tab_nc");
                 return dt_vendedor;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
         public string MailCliente(string numero_idcliente)
         {
             string email = "";
-            string SQL_Annual_Sales = "";
+            string sql = "";
             try
             {
-                DataTable dt_me = new DataTable("tab_mail");
-                SQL_Annual_Sales = "select *from tbl_clientes where numero_idcliente='" + EscaparComillas(numero_idcliente) + "'";
-                dt_me = EjecturaSQL(SQL_Annual_Sales, "tbl_clientes");
+                sql = "select *from tbl_clientes where numero_idcliente='" + EscaparComillas(numero_idcliente) + "'";
+                DataTable dt_me = EjecturaSQL(sql, "tbl_clientes");
                 if (dt_me != null && dt_me.Rows.Count > 0)
                     email = dt_me.Rows[0]["email"].ToString().Trim();
 
@@ -190,7 +186,7 @@ where usuario is not null and usuario = '" + EscaparComillas(nombreUsuario) + @"
                 comando = new SqlCommand();
                 comando.Transaction = tran;
                 comando.Connection = objCon;
-                string SQL_Annual_Sales = "";
+                string sql = "";
                 var recibosNoRegistrados = recibosPendientes.Split(',').ToList();
                 var listaRecibos = new List<string>();
                 var listaRecibosRegistrados = new List<RecibosModel>();
@@ -200,7 +196,7 @@ where usuario is not null and usuario = '" + EscaparComillas(nombreUsuario) + @"
                     var depSecuencial = fila[4].ToString();
                     var depCuenta = fila[6].ToString();
 
-                    SQL_Annual_Sales = @"
+                    sql = @"
 
                                 INSERT INTO [com].[tbl_DepositosRecibosCobro]
                                            ([dep_secuencial]
@@ -225,7 +221,7 @@ where usuario is not null and usuario = '" + EscaparComillas(nombreUsuario) + @"
                                            ,getdate()
                                            ,@orden
                                             ) ";
-                    comando.CommandText = SQL_Annual_Sales;
+                    comando.CommandText = sql;
                     comando.Parameters.Clear();
                     comando.Parameters.AddWithValue("@valor", fila[3]);
                     comando.Parameters.AddWithValue("@documento", fila[7]);
@@ -233,18 +229,18 @@ where usuario is not null and usuario = '" + EscaparComillas(nombreUsuario) + @"
                     comando.ExecuteNonQuery();
                     listaRecibos.Add(fila[0].ToString());
 
-                    var xxxd = "";
+                    var sqlPendiente = "";
                     if (recibosNoRegistrados.FirstOrDefault(x => x == fila[0].ToString()) != null)
                     {
-                        xxxd = @" update [ZalvenorEmpresarial].[dbo].[com_tbl_RegistroReciboPago]  set rrp_estado_deposito = 'PENDIENTE DEPOSITO' where rrp_secuencial = '" + EscaparComillas(fila[0]) + "' and rrp_orden = @orden";
-                        comando.CommandText = xxxd;
+                        sqlPendiente = @" update [ZalvenorEmpresarial].[dbo].[com_tbl_RegistroReciboPago]  set rrp_estado_deposito = 'PENDIENTE DEPOSITO' where rrp_secuencial = '" + EscaparComillas(fila[0]) + "' and rrp_orden = @orden";
+                        comando.CommandText = sqlPendiente;
                         comando.ExecuteNonQuery();
                     }
                 }
 
                 listaRecibos = listaRecibos.Distinct().ToList();
 
-                SQL_Annual_Sales = @"
+                sql = @"
 
 
 select rc.rrp_secuencial, de.dep_secuencial  from [ZalvenorEmpresarial].[dbo].[com_tbl_RegistroReciboPago]  rc(nolock)
@@ -255,18 +251,18 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
 
 " +
 "";
-                comando.CommandText = SQL_Annual_Sales;
+                comando.CommandText = sql;
                 SqlDataReader reader = comando.ExecuteReader();
                 var tableRecibos = new DataTable();
                 tableRecibos.Load(reader);
 
                 if (tableRecibos.Rows != null)
                 {
-                    foreach (var row in tableRecibos.Rows)
+                    foreach (DataRow row in tableRecibos.Rows)
                     {
                         var recibo = new RecibosModel();
-                        recibo.rrp_secuencial = ((System.Data.DataRow)row)[0].ToString();
-                        recibo.dep_secuencial = ((System.Data.DataRow)row)[1] == null ? "" : ((System.Data.DataRow)row)[1].ToString();
+                        recibo.rrp_secuencial = row[0].ToString();
+                        recibo.dep_secuencial = row[1] == null ? "" : row[1].ToString();
 
                         listaRecibosRegistrados.Add(recibo);
                     }
@@ -277,8 +273,8 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
                     var valor = listaRecibosRegistrados.Where(x => x.rrp_secuencial == item && x.dep_secuencial == "").Count();
                     if (valor == 0)
                     {
-                        var xx = @" update [ZalvenorEmpresarial].[dbo].[com_tbl_RegistroReciboPago]  set rrp_estado_deposito = 'REGISTRO COMPLETO' where rrp_secuencial = '" + EscaparComillas(item) + "'";
-                        comando.CommandText = xx;
+                        var sqlCompleto = @" update [ZalvenorEmpresarial].[dbo].[com_tbl_RegistroReciboPago]  set rrp_estado_deposito = 'REGISTRO COMPLETO' where rrp_secuencial = '" + EscaparComillas(item) + "'";
+                        comando.CommandText = sqlCompleto;
                         comando.ExecuteNonQuery();
                     }
                 }
@@ -308,11 +304,11 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
                     sql += "where rrp_secuencial='" + EscaparComillas(fila[16]) + "'";
                     break;
                 }
-                DataTable dt200 = EjecturaSQL(sql, "com_tbl_RegistroReciboPago");
-                if (dt200 == null)
+                DataTable dt_registrados = EjecturaSQL(sql, "com_tbl_RegistroReciboPago");
+                if (dt_registrados == null)
                     error = "Error:";
 
-                if (error != "Error:" && dt200.Rows.Count == 0)
+                if (error != "Error:" && dt_registrados.Rows.Count == 0)
                 {
                     objCon.Open();
                     tran = objCon.BeginTransaction("sqlgrabaract");
@@ -387,17 +383,16 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
             DataTable dt_secuencial = new DataTable("tab_s");
             try
             {
-                string SQL_Annual_Sales = "select asr_id_recibo, asr_secuencial_inicial, asr_secuencial_final " +
+                string sql = "select asr_id_recibo, asr_secuencial_inicial, asr_secuencial_final " +
                     " from com_tbl_AdministracionSecuencialRecibos with(nolock) ";
-                SQL_Annual_Sales += "where asr_usuario_vendedor='" + EscaparComillas(usuario_vendedor) + "' and asr_estado_secuencial='ACTIVO'";
-                dt_secuencial = EjecturaSQL(SQL_Annual_Sales, "com_tbl_AdministracionSecuencialRecibos");
+                sql += "where asr_usuario_vendedor='" + EscaparComillas(usuario_vendedor) + "' and asr_estado_secuencial='ACTIVO'";
+                dt_secuencial = EjecturaSQL(sql, "com_tbl_AdministracionSecuencialRecibos");
                 if (dt_secuencial == null || dt_secuencial.Rows.Count <= 0)
                     dt_secuencial = new DataTable("tab_s");
                 return dt_secuencial;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
@@ -406,16 +401,15 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
             DataTable dt_secuencial = new DataTable("correo");
             try
             {
-                string SQL_Annual_Sales = "select * from com_tbl_RegistroReciboPago ";
-                SQL_Annual_Sales += "where rrp_secuencial='" + EscaparComillas(secuencial) + "' and rrp_usuario='" + EscaparComillas(usuario) + "'";
-                dt_secuencial = EjecturaSQL(SQL_Annual_Sales, "com_tbl_RegistroReciboPago");
+                string sql = "select * from com_tbl_RegistroReciboPago ";
+                sql += "where rrp_secuencial='" + EscaparComillas(secuencial) + "' and rrp_usuario='" + EscaparComillas(usuario) + "'";
+                dt_secuencial = EjecturaSQL(sql, "com_tbl_RegistroReciboPago");
                 if (dt_secuencial == null || dt_secuencial.Rows.Count <= 0)
                     dt_secuencial = new DataTable("tab_s");
                 return dt_secuencial;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
@@ -424,16 +418,15 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
             DataTable dt_secuencial = new DataTable("correo");
             try
             {
-                string SQL_Annual_Sales = "select sum(rrp_valor_acobrar) from com_tbl_RegistroReciboPago ";
-                SQL_Annual_Sales += "where rrp_secuencial='" + EscaparComillas(secuencial) + "' and rrp_usuario='" + EscaparComillas(usuario) + "'";
-                dt_secuencial = EjecturaSQL(SQL_Annual_Sales, "com_tbl_RegistroReciboPago");
+                string sql = "select sum(rrp_valor_acobrar) from com_tbl_RegistroReciboPago ";
+                sql += "where rrp_secuencial='" + EscaparComillas(secuencial) + "' and rrp_usuario='" + EscaparComillas(usuario) + "'";
+                dt_secuencial = EjecturaSQL(sql, "com_tbl_RegistroReciboPago");
                 if (dt_secuencial == null || dt_secuencial.Rows.Count <= 0)
                     dt_secuencial = new DataTable("tab_s");
                 return dt_secuencial;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
@@ -442,16 +435,15 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
             DataTable dt_secuencial = new DataTable("correo");
             try
             {
-                string SQL_Annual_Sales = "select distinct(rrp_secuencial) from com_tbl_RegistroReciboPago ";
-                SQL_Annual_Sales += "where rrp_usuario='" + EscaparComillas(usuario) + "' order by rrp_secuencial asc";
-                dt_secuencial = EjecturaSQL(SQL_Annual_Sales, "com_tbl_RegistroReciboPago");
+                string sql = "select distinct(rrp_secuencial) from com_tbl_RegistroReciboPago ";
+                sql += "where rrp_usuario='" + EscaparComillas(usuario) + "' order by rrp_secuencial asc";
+                dt_secuencial = EjecturaSQL(sql, "com_tbl_RegistroReciboPago");
                 if (dt_secuencial == null || dt_secuencial.Rows.Count <= 0)
                     dt_secuencial = new DataTable("tab_s");
                 return dt_secuencial;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
@@ -460,16 +452,15 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
             DataTable dt_usuarios = new DataTable("correo");
             try
             {
-                string SQL_Annual_Sales = "select distinct(rrp_usuario) from com_tbl_RegistroReciboPago ";
-                SQL_Annual_Sales += "order by rrp_usuario asc";
-                dt_usuarios = EjecturaSQL(SQL_Annual_Sales, "com_tbl_RegistroReciboPago");
+                string sql = "select distinct(rrp_usuario) from com_tbl_RegistroReciboPago ";
+                sql += "order by rrp_usuario asc";
+                dt_usuarios = EjecturaSQL(sql, "com_tbl_RegistroReciboPago");
                 if (dt_usuarios == null || dt_usuarios.Rows.Count <= 0)
                     dt_usuarios = new DataTable("tab_s");
                 return dt_usuarios;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
@@ -521,15 +512,14 @@ and rrp_fecha_registro > '2022-04-01 00:00' order by rrp_fecha_registro desc
             DataTable datoscabecera = new DataTable("tbl_DevolucionesComercial_cab");
             try
             {
-                string SQL_Annual_Sales = @"SELECT * FROM [ZalvenorEmpresarial].[com].[tbl_DevolucionesComercial_cab] 
+                string sql = @"SELECT * FROM [ZalvenorEmpresarial].[com].[tbl_DevolucionesComercial_cab] 
 WHERE dev_numero_devolucion IN(SELECT dep_nc_devolucion FROM[ITE_IntegradorSap].[conta].[tbl_DeudoresPartidas] 
 WHERE dep_nro_documento = '" + EscaparComillas(idDocumento) + "' AND dep_anio = '" + EscaparComillas(anio) + "' AND dep_cliente = '" + EscaparComillas(cliente) + "')";
-                datoscabecera = EjecturaSQL(SQL_Annual_Sales, "tbl_DevolucionesComercial_cab");
+                datoscabecera = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
                 return datoscabecera;
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message);
                 return null;
             }
         }
@@ -552,9 +542,8 @@ WHERE dep_nro_documento = '" + EscaparComillas(idDocumento) + "' AND dep_anio = 
             else
                 Codigos = "''";
 
-            DataTable dtcabecera = new DataTable("com_bonificaciones");
             string sql = "SELECT * FROM v_com_bajar_bonificaciones with(nolock) where codigo in (" + Codigos + ") order by nivel_bonificacion";
-            dtcabecera = EjecturaSQL(sql, "com_bonificaciones");
+            DataTable dtcabecera = EjecturaSQL(sql, "com_bonificaciones");
 
             return dtcabecera;
         }
