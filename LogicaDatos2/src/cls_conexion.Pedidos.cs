@@ -27,17 +27,17 @@ namespace LogicaDatos2
                 // Stock and credit checks go through SAP only when the execution mode reads "SAP".
                 DataTable dt_datos = TipoEjecucion("COMERCIALDESCONECTADO");
                 bool sap = false;
-                bool errorconsultacupo = false;
+                bool errorconsultastock = false;
                 if (dt_datos.Rows.Count > 0){
-                    String Execs = dt_datos.Rows[0]["eje_ejecucion"].ToString();
-                    if (Execs.Equals("SAP")) sap = true;
+                    String tipoe = dt_datos.Rows[0]["eje_ejecucion"].ToString();
+                    if (tipoe.Equals("SAP")) sap = true;
                 }
                 DataTable pedidos = ds.Tables[0].Copy();
-                DataTable Nquery = EjecturaSQL("select isnull(max(convert(decimal(20,0),numero_ordenpedido)),0) from dbo.com_orden_pedidos (NOLOCK) ", "com_orden_pedidos");
-                String quer = Nquery.Rows[0][0].ToString();
+                DataTable dt_numero = EjecturaSQL("select isnull(max(convert(decimal(20,0),numero_ordenpedido)),0) from dbo.com_orden_pedidos (NOLOCK) ", "com_orden_pedidos");
+                String numero_orden = dt_numero.Rows[0][0].ToString();
                 // The next order number is the current maximum plus one. On an empty table, isnull
                 // gives 0, so the first order is 1.
-                quer = (int.Parse(quer) + 1).ToString();
+                numero_orden = (int.Parse(numero_orden) + 1).ToString();
                 // "top 0" returns only the schema, so the new rows match the table columns. The
                 // dates are read as varchar, and the code fills them with formatted strings.
                 DataTable cabecera_pedido = EjecturaSQL("SELECT top 0 numero_ordenpedido, convert(varchar, fecha_ingreso, 111) as fecha_ingreso,tipo_idcliente,numero_idcliente,id_direccion, codigo_vendedor, usuario_digitador, autorizador_comercial ,convert(varchar, fecha_autorizacion_com, 111) as fecha_autorizacion_com, autorizacion_financiera, convert(varchar, fecha_autorizacion_finan, 111) as fecha_autorizacion_finan ,observaciones_autorizacion, observaciones_factura, estado_pedido, estado_cierre ,aplica_prontopago, total, forma_pago,convert(varchar, fecha_aprobacion, 111) as fecha_aprobacion, subtotal, total_iva, descuentos,base_siniva, base_iva, ciudad,codigo_origen,convert(varchar, fecha_factura, 111) as fecha_factura, opd_codigo_oc FROM com_orden_pedidos with(nolock) ", "com_orden_pedidos");
@@ -45,7 +45,7 @@ namespace LogicaDatos2
                 DataRow c_p = cabecera_pedido.NewRow();
                 DateTime localDate = DateTime.Now;
                 DataTable t_cliente = ds.Tables["tbl_clientes"].Copy();
-                c_p["numero_ordenpedido"] = quer;
+                c_p["numero_ordenpedido"] = numero_orden;
                 // Invariant culture keeps the date separator as '/' regardless of the server
                 // locale.
                 c_p["fecha_ingreso"] = localDate.ToString("yyyy/MM/dd H:mm", System.Globalization.CultureInfo.InvariantCulture);
@@ -105,12 +105,12 @@ namespace LogicaDatos2
                 DataTable dtstock = null;
                 I42Respuesta StockConectadoR = null;
                 if (sap)
-                    dtstock = StockSAP(ds.Tables["pedido_detalle"], ref StockConectadoR, ref errorconsultacupo);
+                    dtstock = StockSAP(ds.Tables["pedido_detalle"], ref StockConectadoR, ref errorconsultastock);
 
                 group_products = "";
                 foreach (System.Data.DataRow row in Temp_detalle_pedido.Rows)
                 {
-                    string validacionSAP = ValidarStock(row, sap, errorconsultacupo, dtstock, StockConectadoR, ref detalle_backorder, codvendedor);
+                    string validacionSAP = ValidarStock(row, sap, errorconsultastock, dtstock, StockConectadoR, ref detalle_backorder, codvendedor);
                     if (validacionSAP.Equals("OK"))
                     {
                         
@@ -119,7 +119,7 @@ namespace LogicaDatos2
                         {
                             String ubicacion_bodega = ubicacion(row["codigo"].ToString());
                             DataRow fila_d = detalle_pedido.NewRow();
-                            fila_d["numero_ordenpedido"] = quer;
+                            fila_d["numero_ordenpedido"] = numero_orden;
                             fila_d["numero_item"] = num_item;
                             fila_d["lleva_iva"] = row["iva"];
                             fila_d["compania"] = row["compania"];
@@ -194,25 +194,25 @@ namespace LogicaDatos2
                 }
                 if (detalle_pedido.Rows.Count == 0)
                 {
-                    String salse = "Error|El pedido no tiene detalle";
+                    String salida = "Error|El pedido no tiene detalle";
                     if (!errores_api.Equals(""))
                     {
                         // Braces delimit each error block so the caller can extract it.
-                        salse += "\nErrores:\n{" + errores_api + "{";
+                        salida += "\nErrores:\n{" + errores_api + "{";
                     }
                     if (!group_products.Equals(""))
                     {
-                        salse += "\nErrores:\n{" + group_products + "{";
+                        salida += "\nErrores:\n{" + group_products + "{";
                     }
-                    return salse;
+                    return salida;
                 }
                 // Psychotropic problems on any line reject the whole order, while stock problems
                 // only drop their lines.
                 if (!group_products.Equals(""))
                 {
-                    String salse = "Error|El pedido Tiene el siguiente error";
-                    salse += "\nErrores:\n{" + group_products + "{";
-                    return salse;
+                    String salida = "Error|El pedido Tiene el siguiente error";
+                    salida += "\nErrores:\n{" + group_products + "{";
+                    return salida;
                 }
                 DataTable totales_p = totales(detalle_pedido, IVA);
                 c_p["total"] = totales_p.Rows[0]["total"];
@@ -225,14 +225,14 @@ namespace LogicaDatos2
                 String mensa_v = validarpedido(c_p["total"].ToString(), c_p["usuario_digitador"].ToString(), t_cliente.Rows[0]["numero_idcliente"].ToString(), pedidos.Rows[0]["numero_pedido"].ToString());
                 if (!mensa_v.Equals("OK"))
                 {
-                    string salse = "Error|\n" + mensa_v;
-                    return salse;
+                    string salida = "Error|\n" + mensa_v;
+                    return salida;
                 }
                 mensa_v = validarcliente(t_cliente.Rows[0]["numero_idcliente"].ToString(), t_cliente.Rows[0]["tipo_idcliente"].ToString());
                 if (!mensa_v.Equals("OK"))
                 {
-                    string salse = "Error|\n" + mensa_v;
-                    return salse;
+                    string salida = "Error|\n" + mensa_v;
+                    return salida;
                 }
                 c_p["subtotal"] = totales_p.Rows[0]["subtotal"];
                 c_p["total_iva"] = totales_p.Rows[0]["ivatotal"];
@@ -436,21 +436,21 @@ namespace LogicaDatos2
                 {
                     // The caller splits the reply on '|' and reads the order number between the
                     // '>' markers.
-                    String salse = "OK|Pedido guardado en estado " + cabecera_pedido.Rows[0]["estado_pedido"] + " >" + cabecera_pedido.Rows[0]["numero_ordenpedido"] + ">";
+                    String salida = "OK|Pedido guardado en estado " + cabecera_pedido.Rows[0]["estado_pedido"] + " >" + cabecera_pedido.Rows[0]["numero_ordenpedido"] + ">";
                     if (!errores_api.Equals(""))
                     {
-                        salse += "\nErrores:\n{" + errores_api + "{";
+                        salida += "\nErrores:\n{" + errores_api + "{";
                     }
-                    return salse;
+                    return salida;
                 }
                 else
                 {
-                    String salse = "Error|El pedido no se guardo" + "\nErrores:\n" + result;
+                    String salida = "Error|El pedido no se guardo" + "\nErrores:\n" + result;
                     if (!errores_api.Equals(""))
                     {
-                        salse += "\nErrores2:\n{" + errores_api + "{";
+                        salida += "\nErrores2:\n{" + errores_api + "{";
                     }
-                    return salse;
+                    return salida;
                 }
             }
             catch (Exception ex)
@@ -462,13 +462,13 @@ namespace LogicaDatos2
             return retornar;
         }
 
-        private DataTable StockSAP(DataTable pedido_detalle, ref I42Respuesta StockConectadoR, ref bool errorconsultacupo)
+        private DataTable StockSAP(DataTable pedido_detalle, ref I42Respuesta StockConectadoR, ref bool errorconsultastock)
         {
             DataTable dtstock = null;
-            List<string> pedido_detalle_temp2 = new List<string>();
+            List<string> codigos = new List<string>();
             foreach (System.Data.DataRow row in pedido_detalle.Rows)
             {
-                pedido_detalle_temp2.Add(row["codigo"].ToString());
+                codigos.Add(row["codigo"].ToString());
             }
             // Stock is requested for store "7000" only. The results are filtered to
             // warehouse "0001" below.
@@ -477,7 +477,7 @@ namespace LogicaDatos2
                 "7000"
             };
             ArrayOfString articulos = new ArrayOfString();
-            articulos.AddRange(pedido_detalle_temp2);
+            articulos.AddRange(codigos);
 
             I42Datos DataStock = new I42Datos
             {
@@ -498,7 +498,7 @@ namespace LogicaDatos2
             {
                 // The flag makes every line use the local SAP stock snapshot instead of
                 // the service response.
-                errorconsultacupo = true;
+                errorconsultastock = true;
             }
             string sql = @"select bp.min_existencias, bp.reservados, valor_pos , a.compania as COMPANIA,a.codigo as ARTICULO, a.descripcion as DESCRIPCION_ARTICULO,  
             abreviatura as UME, linea, a.clase, (CONVERT(int, (bp.existencias - isnull(bp.reservados, 0)) / valor_pos)) as Stock, pvp,pvf, cb.codigo_barra,  
@@ -513,7 +513,7 @@ namespace LogicaDatos2
             and a.codigo in (";
             // Quotes in the article codes are doubled so they stay inside the SQL string
             // literal.
-            sql += "'" + string.Join("','", pedido_detalle_temp2.Select(x => x.Replace("'", "''")).ToArray()) + "'";
+            sql += "'" + string.Join("','", codigos.Select(x => x.Replace("'", "''")).ToArray()) + "'";
             sql += ")";
             dtstock = EjecturaSQL(sql, "tbl_stockEasy");
             // The primary key on ARTICULO lets each detail row find its stock row by code.
@@ -521,13 +521,13 @@ namespace LogicaDatos2
             return dtstock;
         }
 
-        private string ValidarStock(DataRow row, bool sap, bool errorconsultacupo, DataTable dtstock, I42Respuesta StockConectadoR, ref DataTable detalle_backorder, string codvendedor)
+        private string ValidarStock(DataRow row, bool sap, bool errorconsultastock, DataTable dtstock, I42Respuesta StockConectadoR, ref DataTable detalle_backorder, string codvendedor)
         {
             string validacionSAP = "";
             if (sap)
             {
                 DataRow[] foundRows = dtstock.Select("ARTICULO = '" + row["codigo"].ToString() + "'");
-                if (errorconsultacupo){
+                if (errorconsultastock){
                         // When the stock web service call failed, stock comes from the
                         // local SAP snapshot instead. The sellable quantity is (stock -
                         // reserved) / valor_pos - min_existencias, using integer division.

@@ -96,9 +96,9 @@ namespace LogicaDatos2
         public DataTable SimularParticionPedidos(DataTable pedidoCab, DataTable pedidoDet)
         {
             bool sap = TipoEjecucionFlag("COMERCIALDESCONECTADO");
-            bool errorconsultacupo = false;
+            bool errorconsultastock = false;
             I42Respuesta StockConectadoR = null;
-            DataTable dtstock = sap ? StockSAP(pedidoDet, ref StockConectadoR, ref errorconsultacupo) : null;
+            DataTable dtstock = sap ? StockSAP(pedidoDet, ref StockConectadoR, ref errorconsultastock) : null;
             DataTable pendientes = EjecturaSQL("SELECT TOP 0 * FROM dbo.com_articulos_sin_stock WITH(NOLOCK)", "com_articulos_sin_stock");
             DataTable particion = pedidoDet.Copy();
             particion.TableName = "particion";
@@ -107,7 +107,7 @@ namespace LogicaDatos2
             foreach (DataRow row in particion.Rows)
             {
                 int pendientesAntes = pendientes.Rows.Count;
-                row["mensaje"] = ValidarStock(row, sap, errorconsultacupo, dtstock, StockConectadoR, ref pendientes, "");
+                row["mensaje"] = ValidarStock(row, sap, errorconsultastock, dtstock, StockConectadoR, ref pendientes, "");
                 row["particion"] = row["mensaje"].Equals("OK") ? "PEDIDO" : pendientes.Rows.Count > pendientesAntes ? "FS" : "";
             }
             return particion;

@@ -134,15 +134,15 @@ namespace LogicaDatos2
                 {
                     try
                     {
-                        List<string> myList = new List<string>();
+                        List<string> codigos = new List<string>();
                         foreach (DataRow data in dt.Rows)
                         {
-                            string foundRows = data["codigo"].ToString();
-                            myList.Add(foundRows);
+                            string codigo = data["codigo"].ToString();
+                            codigos.Add(codigo);
                         }
                         var centro = new ArrayOfString() { "7000" };
                         var productos = new ArrayOfString();
-                        productos.AddRange(myList);
+                        productos.AddRange(codigos);
                         var datos = new I42Datos()
                         {
                             Tiendas = centro,
@@ -158,22 +158,22 @@ namespace LogicaDatos2
 
                         var resultadoAlmacen1 = resultado.InventarioAlmacenResultado.Where(x => x.Almacen.Equals("0001")).ToList();
 
-                        foreach (DataRow foundRows in dt.Rows)
+                        foreach (DataRow fila in dt.Rows)
                         {
-                            var StockItem = resultadoAlmacen1.FirstOrDefault(x => x.ItemId.Equals(foundRows["codigo"].ToString()));
+                            var StockItem = resultadoAlmacen1.FirstOrDefault(x => x.ItemId.Equals(fila["codigo"].ToString()));
 
                             if (StockItem != null)
                             {
                                 int stockSAP = Convert.ToInt32(StockItem.StockActual);
-                                int reservado = Convert.ToInt32(foundRows["reservados"].ToString());
-                                int convertibilidad = Convert.ToInt32(foundRows["valor_POS"].ToString());
-                                int min_existencias = Convert.ToInt32(foundRows["min_existencias"].ToString());
+                                int reservado = Convert.ToInt32(fila["reservados"].ToString());
+                                int convertibilidad = Convert.ToInt32(fila["valor_POS"].ToString());
+                                int min_existencias = Convert.ToInt32(fila["min_existencias"].ToString());
                                 int stock = ((stockSAP - reservado) / convertibilidad) - min_existencias;
 
-                                foundRows["stock"] = stock;
+                                fila["stock"] = stock;
                             }
                             else
-                                foundRows["stock"] = 0;
+                                fila["stock"] = 0;
                         }
                     }
                     catch (Exception ex)
@@ -467,18 +467,18 @@ namespace LogicaDatos2
             try
             {
 
-                GeneraGuiaEasyTini.ADEnvioCorreo olejo = new GeneraGuiaEasyTini.ADEnvioCorreo();
+                GeneraGuiaEasyTini.ADEnvioCorreo envioCorreo = new GeneraGuiaEasyTini.ADEnvioCorreo();
 
-                olejo.UsuarioCorreo = "notificaciones@correo.example";
-                olejo.ClaveCorreo = "<smtp-password>";
-                olejo.servidorcorreos = "";
+                envioCorreo.UsuarioCorreo = "notificaciones@correo.example";
+                envioCorreo.ClaveCorreo = "<smtp-password>";
+                envioCorreo.servidorcorreos = "";
                 string emailusu2 = "notificaciones@correo.example";
 
 
 
                 try
                 {
-                    string respuesta = olejo.EnviarCorreo(emailusu2, emailusu, emailusu1, cabecera, contenido, "");
+                    string respuesta = envioCorreo.EnviarCorreo(emailusu2, emailusu, emailusu1, cabecera, contenido, "");
                     if (respuesta.Equals("OK"))
                         return "Se envio Correctamente el Correo a los siguientes emails:\n" + emailusu1.Replace(";", "\n");
                     else
@@ -488,7 +488,7 @@ namespace LogicaDatos2
                 {
                     try
                     {
-                        string respuesta = olejo.EnviarCorreo("sistema@correo.example", emailusu1, "", cabecera, contenido, "");
+                        string respuesta = envioCorreo.EnviarCorreo("sistema@correo.example", emailusu1, "", cabecera, contenido, "");
                         if (respuesta.Equals("OK"))
                             return "Se envio Correctamente el Correo a los siguientes emails:\n" + emailusu1.Replace(";", "\n");
                         else
