@@ -140,8 +140,7 @@ namespace LogicaDatos2
         public DataTable CargarFacturasClientes(string id_cliente)
         {
             string consulta = "select serie_factura,FechaRegistro,valor_apagar,valor_pagado,0.00 as Saldo,'' as Valor_acobrar,numero_factura_origen from  tbl_cxcobrar WITH(NOLOCK) WHERE estado='P' and tipo_documento='C' AND numero_idcliente=@id_cliente  order by FechaRegistro";
-            DataTable dt = new DataTable();
-            dt = EjecutarConsultaParametrizada(consulta, "tbl_cxcobrar", new SqlParameter("@id_cliente", id_cliente ?? ""));
+            DataTable dt = EjecutarConsultaParametrizada(consulta, "tbl_cxcobrar", new SqlParameter("@id_cliente", id_cliente ?? ""));
             if (dt == null)
             {
                 dt = new DataTable("tbl_cxcobrar");
@@ -163,10 +162,8 @@ namespace LogicaDatos2
         /// </summary>
         public I110Respuesta CargarFacturasClientesSAP2(string idCliente)
         {
-            string consulta = "";
-            consulta = "select * from [EasygestionEmpresarial].[cli].[tbl_ClienteSAP] where cct_numero_id_cliente = @id_cliente";
-            DataTable dt = new DataTable();
-            dt = EjecutarConsultaParametrizada(consulta, "tbl_clientes", new SqlParameter("@id_cliente", idCliente ?? ""));
+            string consulta = "select * from [EasygestionEmpresarial].[cli].[tbl_ClienteSAP] where cct_numero_id_cliente = @id_cliente";
+            DataTable dt = EjecutarConsultaParametrizada(consulta, "tbl_clientes", new SqlParameter("@id_cliente", idCliente ?? ""));
             if (dt == null || dt.Rows.Count == 0)
                 return null;
 
@@ -207,7 +204,6 @@ namespace LogicaDatos2
             DataTable dt;
             try
             {
-                dt = new DataTable("com_tbl_recibos");
                 dt = EjecturaSQL(consulta, "com_tbl_recibos");
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -271,8 +267,7 @@ namespace LogicaDatos2
                 serie = "002F" + serieFactura;
             try
             {
-                DataTable dt = new DataTable("BCO_BANCO");
-                dt = EjecutarConsultaParametrizada(consulta, "tbl_NomenclaturaComercial", new SqlParameter("@serie", serie));
+                DataTable dt = EjecutarConsultaParametrizada(consulta, "tbl_NomenclaturaComercial", new SqlParameter("@serie", serie));
                 return dt;
 
             }
@@ -291,8 +286,7 @@ namespace LogicaDatos2
             string consulta = $@"SELECT * FROM [com].[tbl_NomenclaturaComercial] n with(nolock) where nom_estado = 'Activa'";
             try
             {
-                DataTable dt = new DataTable("BCO_BANCO");
-                dt = EjecturaSQL(consulta, "tbl_NomenclaturaComercial");
+                DataTable dt = EjecturaSQL(consulta, "tbl_NomenclaturaComercial");
                 return dt;
 
             }
@@ -310,8 +304,7 @@ namespace LogicaDatos2
             string consulta = $@"SELECT *  FROM com.tbl_RetencionesComercial b with(nolock) ";
             try
             {
-                DataTable dt = new DataTable("BCO_BANCO");
-                dt = EjecturaSQL(consulta, "tbl_RetencionesComercial");
+                DataTable dt = EjecturaSQL(consulta, "tbl_RetencionesComercial");
                 return dt;
 
             }
@@ -333,8 +326,7 @@ namespace LogicaDatos2
                           ";
             try
             {
-                DataTable dt = new DataTable("BCO_CUENTA");
-                dt = EjecturaSQL(consulta, "BCO_CUENTA");
+                DataTable dt = EjecturaSQL(consulta, "BCO_CUENTA");
 
                 DataRow dr1 = dt.NewRow();
                 dr1["cuenta"] = "1100007001";
@@ -484,8 +476,7 @@ namespace LogicaDatos2
                           ";
             try
             {
-                DataTable dt = new DataTable("BCO_BANCO");
-                dt = EjecturaSQL(consulta, "BCO_CUENTA");
+                DataTable dt = EjecturaSQL(consulta, "BCO_CUENTA");
 
                 return dt;
 
@@ -502,10 +493,8 @@ namespace LogicaDatos2
         /// </summary>
         public DataTable CargarFacturasClientesSAP(string id_cliente)
         {
-            string consulta = "";
-            consulta = "select * from [EasygestionEmpresarial].[cli].[tbl_ClienteSAP] where cct_numero_id_cliente = @id_cliente";
-            DataTable dt = new DataTable();
-            dt = EjecutarConsultaParametrizada(consulta, "tbl_clientes", new SqlParameter("@id_cliente", id_cliente ?? ""));
+            string consulta = "select * from [EasygestionEmpresarial].[cli].[tbl_ClienteSAP] where cct_numero_id_cliente = @id_cliente";
+            DataTable dt = EjecutarConsultaParametrizada(consulta, "tbl_clientes", new SqlParameter("@id_cliente", id_cliente ?? ""));
             if (dt == null || dt.Rows.Count == 0)
                 return null;
 
@@ -614,8 +603,7 @@ namespace LogicaDatos2
         public DataTable HistorialLicenciasControlados(string numeroIdcliente)
         {
             string consulta = "select * from [dbo].[GE_LicenciasPsicotropicos] where glp_id_cliente = @id_cliente";
-            DataTable dt = new DataTable("GE_LicenciasPsicotropicos");
-            dt = EjecutarConsultaParametrizada(consulta, "GE_LicenciasPsicotropicos", new SqlParameter("@id_cliente", numeroIdcliente ?? ""));
+            DataTable dt = EjecutarConsultaParametrizada(consulta, "GE_LicenciasPsicotropicos", new SqlParameter("@id_cliente", numeroIdcliente ?? ""));
             return dt;
         }
 

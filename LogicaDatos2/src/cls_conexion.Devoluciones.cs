@@ -34,11 +34,9 @@ namespace LogicaDatos2
             inner join [EasygestionEmpresarial].dbo.tbl_articulos a (nolock) on a.codigo = det.ded_codigo_producto
             
             where det.dev_numero_devolucion  = '{EscaparTextoSql(idDevolucion)}'";
-            DataTable dt = new DataTable("tbl_DevolucionesComercial_cab");
-            dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
+            DataTable dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
 
-            DataTable dtMF = new DataTable("tbl_DevolucionesComercial_det");
-            dtMF = obtenerDevolucionesDetalles(idDevolucion);
+            DataTable detalles = obtenerDevolucionesDetalles(idDevolucion);
 
             ReporteDevolucionDataSet myDataset = new ReporteDevolucionDataSet();
 
@@ -72,11 +70,11 @@ namespace LogicaDatos2
 
                 // AGREGAR LOS PARAMATROS AL REPORTE
 
-                reportDocument.SetParameterValue("serie_devolucion", dtMF.Rows[0]["dev_serie_devolucion"].ToString());
-                reportDocument.SetParameterValue("razon_social", dtMF.Rows[0]["NOMBRE"].ToString());
-                reportDocument.SetParameterValue("RUC", dtMF.Rows[0]["ruc"].ToString());            
-                reportDocument.SetParameterValue("DIRECCION", dtMF.Rows[0]["direccion"].ToString());            
-                reportDocument.SetParameterValue("fecha_emision", dtMF.Rows[0]["fecha_dev"].ToString());
+                reportDocument.SetParameterValue("serie_devolucion", detalles.Rows[0]["dev_serie_devolucion"].ToString());
+                reportDocument.SetParameterValue("razon_social", detalles.Rows[0]["NOMBRE"].ToString());
+                reportDocument.SetParameterValue("RUC", detalles.Rows[0]["ruc"].ToString());            
+                reportDocument.SetParameterValue("DIRECCION", detalles.Rows[0]["direccion"].ToString());            
+                reportDocument.SetParameterValue("fecha_emision", detalles.Rows[0]["fecha_dev"].ToString());
 
 
                 //GUARDAR VENDEDOR
@@ -85,7 +83,7 @@ namespace LogicaDatos2
                 reportDocument.SetParameterValue("VENDEDOR", cabecera.Rows[0]["dev_usuario"].ToString());
 
                 //RUTA PARA EL REPORTE PDF
-                var pathPdf = pathRoot + "//ReportesDevoluciones//" + DateTime.Now.ToString("yyyyMMddHHmmss_") + dtMF.Rows[0]["dev_serie_devolucion"].ToString() + ".pdf";
+                var pathPdf = pathRoot + "//ReportesDevoluciones//" + DateTime.Now.ToString("yyyyMMddHHmmss_") + detalles.Rows[0]["dev_serie_devolucion"].ToString() + ".pdf";
                 reportDocument.ExportToDisk(ExportFormatType.PortableDocFormat, pathPdf);
 
                 // LEER EL PDF
@@ -134,8 +132,7 @@ namespace LogicaDatos2
                               inner join [EasySeguridad].dbo.usuarios us(nolock) on us.nombrecorto = dev_usuario
                               inner join tbl_articulos ar(nolock) on ar.codigo = ded_codigo_producto
                               where cab.dev_numero_devolucion = {numeroDevolucion } ORDER BY dev_serie_devolucion";
-                DataTable dt = new DataTable("tbl_DevolucionesComercial_cab");
-                dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
+                DataTable dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
 
             if (dt == null) {
                 dt = new DataTable("tbl_DevolucionesComercial_cab");
@@ -164,8 +161,7 @@ namespace LogicaDatos2
                               inner join [EasySeguridad].dbo.usuarios us(nolock) on us.nombrecorto = dev_usuario
                               inner join tbl_articulos ar(nolock) on ar.codigo = ded_codigo_producto
                               where cab.dev_numero_devolucion in ({string.Join(",", numeros.Select((n, i) => "@n" + i))}) ORDER BY dev_serie_devolucion";
-                DataTable dt = new DataTable("tbl_DevolucionesComercial_cab");
-                dt = EjecutarConsultaParametrizada(sql, "tbl_DevolucionesComercial_cab", numeros.Select((n, i) => new SqlParameter("@n" + i, n.Trim())).ToArray());
+                DataTable dt = EjecutarConsultaParametrizada(sql, "tbl_DevolucionesComercial_cab", numeros.Select((n, i) => new SqlParameter("@n" + i, n.Trim())).ToArray());
     
             if (dt == null) {
                 dt = new DataTable("tbl_DevolucionesComercial_cab");
@@ -195,8 +191,7 @@ namespace LogicaDatos2
             inner join [EasygestionEmpresarial].dbo.tbl_clientes cli on cli.numero_idcliente=cab.dev_numero_idcliente
             inner join [EasySeguridad].dbo.usuarios us(nolock) on us.nombrecorto = dev_usuario
             where cab.dev_numero_devolucion = '{EscaparTextoSql(idDevolucion)}'";
-            DataTable dt = new DataTable("tbl_DevolucionesComercial_cab");
-            dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
+            DataTable dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
 
             return dt;
         }     
@@ -214,8 +209,7 @@ namespace LogicaDatos2
             inner join [EasySeguridad].dbo.usuarios us(nolock) on us.nombrecorto = dev_usuario
             left join [ITE_IntegradorSap].[conta].[tbl_DeudoresPartidas] depar on  CONVERT(nvarchar, cab.dev_numero_devolucion) = CONVERT(nvarchar, depar.dep_nc_devolucion) --int = varchar
             where dev_fecha_devolucion between '{EscaparTextoSql(desde)}' and '{EscaparTextoSql(hasta)} 23:59:59' {sqlEstado}";
-            DataTable dt = new DataTable("tbl_DevolucionesComercial_cab");
-            dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
+            DataTable dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_cab");
 
             return dt;
         }           
@@ -244,8 +238,7 @@ namespace LogicaDatos2
             inner join [EasygestionEmpresarial].dbo.tbl_clientes cli on cli.numero_idcliente=cab.dev_numero_idcliente
             --inner join [EasygestionEmpresarial].[dbo].[tbl_direcciones] dir on dir.[id_direccion] = mf.direccion and dir.[numero_idcliente] = mf.numero_idcliente 
             where cab.dev_numero_devolucion = '{EscaparTextoSql(iddevolucion)}'";
-                DataTable dt = new DataTable("tbl_DevolucionesComercial_det");
-                dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_det");
+                DataTable dt = EjecturaSQL(sql, "tbl_DevolucionesComercial_det");
 
                 return dt;
             }
@@ -293,20 +286,20 @@ namespace LogicaDatos2
                 decimal descuentoDevolucionFinal= 0;
                     for (int i = 0; i < factura.Value.Count; i++)
                     {
-                        DataRow[] array = { det.Rows[detalles.IndexOf(factura.Value.ElementAt(i))] };
+                        DataRow fila = det.Rows[detalles.IndexOf(factura.Value.ElementAt(i))];
 
-                        decimal valor_pos = Convert.ToDecimal(array[0]["valor_pos"].ToString());
-                        decimal precioUnidad = Math.Round( Convert.ToDecimal(array[0]["precio_total"].ToString()) / (Convert.ToDecimal(array[0]["cant"].ToString()) + Convert.ToDecimal(array[0]["bon"].ToString())),4);
-                        decimal precioXenterosDev = Convert.ToDecimal(array[0]["entero_dev"].ToString()) * precioUnidad;
-                        decimal precioXunidadesDev = Convert.ToDecimal(array[0]["unidad_dev"].ToString()) * (precioUnidad / valor_pos);
+                        decimal valor_pos = Convert.ToDecimal(fila["valor_pos"].ToString());
+                        decimal precioUnidad = Math.Round( Convert.ToDecimal(fila["precio_total"].ToString()) / (Convert.ToDecimal(fila["cant"].ToString()) + Convert.ToDecimal(fila["bon"].ToString())),4);
+                        decimal precioXenterosDev = Convert.ToDecimal(fila["entero_dev"].ToString()) * precioUnidad;
+                        decimal precioXunidadesDev = Convert.ToDecimal(fila["unidad_dev"].ToString()) * (precioUnidad / valor_pos);
                         subtotalLocal = subtotalLocal + Math.Round(precioXenterosDev,4) + Math.Round(precioXunidadesDev,4);
                         //--------------------
 
 
 
-                        decimal descuentoPromedio = Convert.ToDecimal(array[0]["descuento"].ToString()) / (Convert.ToDecimal(array[0]["cant"].ToString()) + Convert.ToDecimal(array[0]["bon"].ToString()));
-                        decimal descuentoEnterDev = Convert.ToDecimal(array[0]["entero_dev"].ToString()) * descuentoPromedio;
-                        decimal descuentoUnidadesDev = Convert.ToDecimal(array[0]["unidad_dev"].ToString()) * (descuentoPromedio / valor_pos);
+                        decimal descuentoPromedio = Convert.ToDecimal(fila["descuento"].ToString()) / (Convert.ToDecimal(fila["cant"].ToString()) + Convert.ToDecimal(fila["bon"].ToString()));
+                        decimal descuentoEnterDev = Convert.ToDecimal(fila["entero_dev"].ToString()) * descuentoPromedio;
+                        decimal descuentoUnidadesDev = Convert.ToDecimal(fila["unidad_dev"].ToString()) * (descuentoPromedio / valor_pos);
                         descuentoLocal = descuentoLocal + Math.Round((descuentoEnterDev + descuentoUnidadesDev), 4);
                         //---------------------
 
@@ -316,10 +309,10 @@ namespace LogicaDatos2
                         decimal bpromedio = 0;
                         decimal pTotalDev = 0;
                         decimal pTotalDettalle = 0;
-                        DateTime fechaFactura = Convert.ToDateTime(array[0]["fecha_factura"]);
+                        DateTime fechaFactura = Convert.ToDateTime(fila["fecha_factura"]);
                         fechaFactura =  new DateTime(fechaFactura.Year, fechaFactura.Month, fechaFactura.Day);
 
-                        if (array[0]["iva"].ToString() == "0")
+                        if (fila["iva"].ToString() == "0")
                         {
                             tarifa0Local = tarifa0Local + Math.Round(precioXenterosDev - descuentoEnterDev + precioXunidadesDev - descuentoUnidadesDev,4);
                             bpromedio = precioXenterosDev - descuentoEnterDev + precioXunidadesDev - descuentoUnidadesDev;
@@ -438,8 +431,7 @@ namespace LogicaDatos2
             public decimal Iva()
             {
                 string sql = $@" SELECT porcentaje FROM [EasygestionEmpresarial].[dbo].[tbl_IVA] where codigo = 2";
-                DataTable dt = new DataTable("tbl_IVA");
-                dt = EjecturaSQL(sql, "tbl_IVA");
+                DataTable dt = EjecturaSQL(sql, "tbl_IVA");
                 if (dt == null || dt.Rows.Count == 0) return 0;
                 else return Convert.ToDecimal(dt.Rows[0]["porcentaje"].ToString());
             }

@@ -164,9 +164,8 @@ from (
 
 ";
 
-            DataTable Tabla = new DataTable("tbl_tipodevclientes");
             // EjecturaSQL may return null, which is handled as an empty result below.
-            Tabla = EjecturaSQL(sql1, "tbl_tipodevclientes");
+            DataTable Tabla = EjecturaSQL(sql1, "tbl_tipodevclientes");
 
             if (Tabla == null)
             {
@@ -181,8 +180,7 @@ from (
                     // invoice header and detail tables. Other table names are left untouched.
                     sql1 = sql1.Replace("[EasygestionEmpresarial].dbo.tbl_maestrofact", "EasyGestionHistorico.dbo.tbl_maestrofact_1");
                     sql1 = sql1.Replace("[EasygestionEmpresarial].dbo.tbl_detallefact", "EasyGestionHistorico.dbo.tbl_detallefact_1");
-                    DataTable tabla2 = new DataTable("tbl_tipodevclientes");
-                    tabla2 = EjecturaSQL(sql1, "tbl_tipodevclientes");
+                    DataTable tabla2 = EjecturaSQL(sql1, "tbl_tipodevclientes");
 
                     // History rows are added only for invoices not already present, matched by
                     // serie_factura, so an invoice found in both databases appears once.
@@ -364,8 +362,7 @@ from (
 
 ";
 
-            DataTable Tabla = new DataTable("tbl_maestrofact");
-            Tabla = EjecturaSQL(sql1, "tbl_maestrofact");
+            DataTable Tabla = EjecturaSQL(sql1, "tbl_maestrofact");
 
             if (Tabla == null)
             {
@@ -381,8 +378,7 @@ from (
                 {
                     sql1 = sql1.Replace("[EasygestionEmpresarial].dbo.tbl_maestrofact", "EasyGestionHistorico.dbo.tbl_maestrofact_1");
                     sql1 = sql1.Replace("[EasygestionEmpresarial].dbo.tbl_detallefact", "EasyGestionHistorico.dbo.tbl_detallefact_1");
-                    DataTable tabla2 = new DataTable("tbl_tipodevclientes");
-                    tabla2 = EjecturaSQL(sql1, "tbl_tipodevclientes");
+                    DataTable tabla2 = EjecturaSQL(sql1, "tbl_tipodevclientes");
                     if (tabla2 == null)
                         tabla2 = new DataTable("tbl_tipodevclientes");
 
@@ -436,8 +432,7 @@ from (
             string sql1 = @"
                             select idbodega, nombre from tbl_bodegas(nolock) where nombre like '%devoluciones%'
                             ";
-            DataTable Tabla = new DataTable("tbl_bodegas");
-            Tabla = EjecturaSQL(sql1, "tbl_bodegas");
+            DataTable Tabla = EjecturaSQL(sql1, "tbl_bodegas");
 
             if (Tabla == null)
             {
@@ -474,8 +469,7 @@ select concat(dep_secuencial, isnull(dep_orden, '')) from [com].[tbl_DepositosRe
 and rrp_fecha_registro >= '2022-05-01 00:00'
 order by rp.rrp_secuencial";
 
-            DataTable Tabla = new DataTable("com_tbl_RegistroReciboPago");
-            Tabla = EjecturaSQL(sql1, "com_tbl_RegistroReciboPago");
+            DataTable Tabla = EjecturaSQL(sql1, "com_tbl_RegistroReciboPago");
 
             if (Tabla == null)
             {
@@ -509,8 +503,7 @@ order by rp.rrp_secuencial";
                             inner join tbl_tipocausa tc(nolock) on tp.tipo = tc.abreviatura
 							where abreviatura in ('DCLIEXP','DCLIPN')
                             ";
-            DataTable Tabla = new DataTable("tbl_tipodevclientes");
-            Tabla = EjecturaSQL(sql1, "tbl_tipodevclientes");
+            DataTable Tabla = EjecturaSQL(sql1, "tbl_tipodevclientes");
 
             if (Tabla == null)
             {
@@ -552,8 +545,7 @@ a.codigo, lt.rfl_lote, rfl_fecha_cad
 FROM EasyGestionHistorico.[dbo].[RM_RecibirDetalleFacturaLote_1] lt with(nolock) 
 inner join EasygestionEmpresarial.[dbo].tbl_articulos a with(nolock) on a.codigo = lt.rfl_codigo
 where a.codigo in (" + articulos + @")";
-            DataTable Tabla = new DataTable("RM_RecibirDetalleFacturaLote");
-            Tabla = EjecturaSQL(sql1, "RM_RecibirDetalleFacturaLote");
+            DataTable Tabla = EjecturaSQL(sql1, "RM_RecibirDetalleFacturaLote");
 
             if (Tabla == null)
             {
@@ -583,8 +575,7 @@ where a.codigo in (" + articulos + @")";
             id_cliente = EscaparLiteralSql(id_cliente);
             numero_factura = EscaparLiteralSql(numero_factura);
             string sql1 = @"select numero_factura,(valor_apagar-valor_pagado) as total_factura, fecha_documento from tbl_cxpagar (nolock) where tipo_documento='R' and estado='P' and  numero_factura='" + numero_factura + @"' AND numero_idcliente='"+id_cliente+"'";
-            DataTable Tabla = new DataTable("Tabla_n");
-            Tabla = EjecturaSQL(sql1, "tbl_maestrofact");
+            DataTable Tabla = EjecturaSQL(sql1, "tbl_maestrofact");
 
             if (Tabla == null)
             {
