@@ -101,7 +101,6 @@ namespace LogicaDatos2
                 String errores_api = "";
                 Boolean is_priv = true;
                 List<String> pedido_detalle_temp = new List<String>();
-                DataTable pedido_detalle_clone = ds.Tables["pedido_detalle"].Clone();
                 DataTable dtstock = null;
                 I42Respuesta StockConectadoR = null;
                 if (sap)
@@ -135,8 +134,6 @@ namespace LogicaDatos2
                             // Prices are checked against the article table at save time, not
                             // against the submitted data.
                             DataTable productoBD = EjecturaSQL("SELECT codigo,PVF,PVP,PPP FROM dbo.tbl_articulos WITH(NOLOCK) WHERE codigo='" + row["codigo"].ToString().Replace("'", "''") + "'", "tbl_articulos");
-                            System.Globalization.NumberFormatInfo nfi = new System.Globalization.NumberFormatInfo();
-                            nfi.NumberDecimalSeparator = ".";
                             if (productoBD != null && productoBD.Rows.Count > 0)
                             {
                                 decimal pvfBD = Convert.ToDecimal(productoBD.Rows[0]["PVF"]);

@@ -137,8 +137,7 @@ namespace LogicaDatos2
                         List<string> codigos = new List<string>();
                         foreach (DataRow data in dt.Rows)
                         {
-                            string codigo = data["codigo"].ToString();
-                            codigos.Add(codigo);
+                            codigos.Add(data["codigo"].ToString());
                         }
                         var centro = new ArrayOfString() { "7000" };
                         var productos = new ArrayOfString();
